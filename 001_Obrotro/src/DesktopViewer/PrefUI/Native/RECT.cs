@@ -1,0 +1,14 @@
+namespace Obrotro.DesktopViewer.PrefUI.Native
+{
+    /// <summary>
+    /// Field order and int width must match the Win32 RECT layout, since a pointer to it is passed
+    /// as lParam.
+    /// </summary>
+    internal struct RECT
+    {
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+    }
+}

@@ -1,0 +1,88 @@
+namespace Obrotro.DesktopViewer.PrefUI
+{
+	partial class DpiSettingsDialog
+	{
+		/// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		/// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		#region Component Designer generated code
+
+		/// <summary> 
+		/// Required method for Designer support - do not modify 
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.label1 = new System.Windows.Forms.Label();
+			this.comboBox1 = new System.Windows.Forms.ComboBox();
+			this.flowLayoutPanel_container = new System.Windows.Forms.FlowLayoutPanel();
+			this.flowLayoutPanel_container.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// label1
+			// 
+			this.label1.AutoSize = true;
+			this.label1.BackColor = System.Drawing.SystemColors.Control;
+			this.label1.ForeColor = System.Drawing.SystemColors.ControlText;
+			this.label1.Location = new System.Drawing.Point(3, 3);
+			this.label1.Margin = new System.Windows.Forms.Padding(3);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(28, 15);
+			this.label1.TabIndex = 0;
+			this.label1.Text = "DPI:";
+			// 
+			// comboBox1
+			// 
+			this.comboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox1.FormattingEnabled = true;
+			this.comboBox1.Location = new System.Drawing.Point(34, 0);
+			this.comboBox1.Margin = new System.Windows.Forms.Padding(0);
+			this.comboBox1.Name = "comboBox1";
+			this.comboBox1.Size = new System.Drawing.Size(48, 23);
+			this.comboBox1.TabIndex = 4;
+			this.comboBox1.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+			// 
+			// flowLayoutPanel_container
+			// 
+			this.flowLayoutPanel_container.AutoSize = true;
+			this.flowLayoutPanel_container.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+			this.flowLayoutPanel_container.Controls.Add(this.label1);
+			this.flowLayoutPanel_container.Controls.Add(this.comboBox1);
+			this.flowLayoutPanel_container.Location = new System.Drawing.Point(0, 0);
+			this.flowLayoutPanel_container.Margin = new System.Windows.Forms.Padding(0);
+			this.flowLayoutPanel_container.Name = "flowLayoutPanel_container";
+			this.flowLayoutPanel_container.Size = new System.Drawing.Size(82, 23);
+			this.flowLayoutPanel_container.TabIndex = 5;
+			// 
+			// DpiSettingsDialog
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+			this.AutoSize = true;
+			this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+			this.BackColor = System.Drawing.SystemColors.Control;
+			this.Controls.Add(this.flowLayoutPanel_container);
+			this.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.ForeColor = System.Drawing.SystemColors.ControlText;
+			this.Margin = new System.Windows.Forms.Padding(0);
+			this.Name = "DpiSettingsDialog";
+			this.Size = new System.Drawing.Size(82, 23);
+			this.flowLayoutPanel_container.ResumeLayout(false);
+			this.flowLayoutPanel_container.PerformLayout();
+			this.ResumeLayout(false);
+			this.PerformLayout();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,26 @@
+using Obrotro.Diagnostics.Tracing;
+
+namespace Obrotro.DesktopViewer
+{
+    /// <summary>
+    /// Module installer required by Log class
+    /// </summary>
+    [System.Diagnostics.CodeAnalysis.SuppressMessage( "Microsoft.Design",
+                                                      "CA1034:NestedTypesShouldNotBeVisible",
+                                                      Justification = "Required module installer."
+    )]
+    [TraceModule( "IcaClient_DesktopViewer_Lib",
+                  "2F4F8731-73A7-40eb-9C65-F181D6D1E38C",
+                  "BE18AFE0-6D78-4098-8D64-FC6FD91625C1"
+    )]
+    internal sealed class MyTraceModuleInstaller : TraceModuleInstaller
+    {
+    }
+
+    /// <summary>
+    /// Use this class to add traces.
+    /// </summary>
+    internal sealed class Log : TraceModule<MyTraceModuleInstaller>
+    {
+    }
+}
