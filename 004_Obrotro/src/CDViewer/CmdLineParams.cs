@@ -197,7 +197,7 @@ namespace Obrotro.CDViewer
             if (keyPos != -1)
             {
                 keyPos += key.Length;
-                value = param.Substring(keyPos, param.Length - key.Length);
+                value = param.Substring(keyPos, param.Length - keyPos);
                 return true;
             }
             return false;

@@ -121,6 +121,9 @@ namespace Obrotro.CDViewer
                 // If created successfully, we are the first instance in this session:
                 // we become "the server"
                 creationEvent = new EventWaitHandle(true, EventResetMode.ManualReset, creationEventName, out bool createdEvent);
+                // Mono keeps named events per process: there, a server already answering on the
+                // pipe belongs to another process, and this one must be its client.
+                createdEvent &= !(Type.GetType("Mono.Runtime") != null && PipeClient.ServerAnswers());
                 TraceModule.TraceInformation($"{(createdEvent ? "Becoming a server" : "Will not attempt to become a server")}");
                 if (!createdEvent)
                 {

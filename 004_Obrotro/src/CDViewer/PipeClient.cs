@@ -68,6 +68,21 @@ namespace Obrotro.CDViewer
             _clientStream?.Connect(5000);//wait up to 5s
         }
 
+        // True when a server accepts a connection within 100 ms; the connection is closed at once
+        public static bool ServerAnswers()
+        {
+            try
+            {
+                using var client = new PipeClient();
+                client._clientStream.Connect(100);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         // Disconnect from session
         public void Stop()
         {
