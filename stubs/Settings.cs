@@ -83,3 +83,28 @@ namespace CtxUtils.CLI
         }
     }
 }
+
+namespace FeatureFlagDotNetHelper
+{
+    using LibGacsClientService.Net;
+
+    /// <summary>The flag service's answers, read from FeatureFlags values; a flag not configured is off.</summary>
+    public sealed class FeatureFlagDotNetHelper
+    {
+        private static readonly FeatureFlagDotNetHelper helper = new FeatureFlagDotNetHelper();
+
+        public static FeatureFlagDotNetHelper GetFeatureFlagHelper() => helper;
+
+        public bool isConnectionStrengthIndicatorEnabled() => StubRegistry.ReadBool(CtxUtils.CLI.FeatureFlagHelper.FlagsKey, "isConnectionStrengthIndicatorEnabled") ?? false;
+    }
+}
+
+namespace Obrotro.FeatureFlagsWrapper
+{
+    using LibGacsClientService.Net;
+
+    public static class FeatureFlagHelper
+    {
+        public static bool isNewSettingsUIEnabled() => StubRegistry.ReadBool(CtxUtils.CLI.FeatureFlagHelper.FlagsKey, "isNewSettingsUIEnabled") ?? false;
+    }
+}

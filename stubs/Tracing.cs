@@ -162,6 +162,12 @@ namespace Obrotro.Diagnostics.Tracing
         public static void AoTraceImportantWarning(Tracing.TC context, string format, params object[] args) => TraceSink.Write(Module, "AO-WARNING", context, format, args);
     }
 
+    /// <summary>Plain trace calls, under the default module.</summary>
+    public static class Trace
+    {
+        public static void TraceInformation(string format, params object[] args) => TraceModule.TraceInformation(format, args);
+    }
+
     /// <summary>Trace calls for code that holds no module of its own.</summary>
     public static class TraceModuleInstance
     {

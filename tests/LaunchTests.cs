@@ -31,9 +31,7 @@ namespace CDViewer.Tests
             string first = Path.Combine(Path.GetTempPath(), "first-" + Guid.NewGuid() + ".ica");
             File.WriteAllText(first, LaunchFile("Desktop1", "First Desktop"));
             var parameters = CmdLineParams.Parse(new[] { first });
-            var launcher = new Thread(() => SessionLauncher.LaunchSession(parameters));
-            launcher.SetApartmentState(ApartmentState.STA);
-            launcher.Start();
+            var launcher = Ui.Start(() => SessionLauncher.LaunchSession(parameters));
             WaitFor(() => Titles().Contains("First Desktop"));
 
             // A second process, given its key on standard input as a launching program does,
@@ -51,7 +49,7 @@ namespace CDViewer.Tests
             {
                 window.Invoke((Action)window.Close);
             }
-            Assert.True(launcher.Join(30000), "the server kept running after its last window closed");
+            Assert.True(launcher.Wait(30000), "the server kept running after its last window closed");
         }
 
         private static string[] Titles() => Application.OpenForms.Cast<Form>().Select(f => f.Text).ToArray();

@@ -374,9 +374,7 @@ internal class CommonToolbarTag : Form
 		// Set pixel relative location of toolbar so it can be repositioned after fullscreen toggle.
 		try
 		{
-			// This is true when the display state is anything other than Normal, so the opposite
-			// pair of relative fields to WindowedMode's may be updated.
-			var isWindowedMode = ParentToolbar.parentDisplay.InternalWindowState != FormWindowState.Normal;
+			var isWindowedMode = ParentToolbar.parentDisplay.InternalWindowState == InternalWindowStates.Windowed;
 
 			// Determine the offset relative to current parent form.
 			var parentFormLocation = isWindowedMode ? ParentToolbar.parentDisplay.Location : ParentToolbar.ToolBarScreen.Bounds.Location;

@@ -1,25 +1,380 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
+using Obrotro.DesktopViewer.Native;
 using Obrotro.DesktopViewer.Utilities;
+using Obrotro.Diagnostics.Tracing;
+using Obrotro.Utility;
+using WFICALib;
 
 namespace Obrotro.DesktopViewer
 {
     /// <summary>
     /// One session's window, titled from the launch file: the Title of the first application
-    /// listed under [ApplicationServers], or that application's name.
+    /// listed under [ApplicationServers], or that application's name. It runs the session through
+    /// the engine, windowed or full screen, and keeps its place in the session's settings.
     /// </summary>
     public class MainWindow : Form
     {
+        /// <summary>The process's one thumbnail manager, holding every open session.</summary>
+        internal static readonly ThumbnailManager Thumbnails = new ThumbnailManager();
+
+        internal readonly EventWaitHandle m_evtHandleClientConnected = new ManualResetEvent(false);
+        internal readonly PerDesktopSettings perDesktopSettings;
+        internal readonly GlobalSettings globalSettings;
+        private readonly SessionEngine engine;
+        private readonly SessionView sessionView;
+        private readonly SizingScreen sizingScreen;
+        private readonly System.Windows.Forms.Timer sizingTimer = new System.Windows.Forms.Timer();
+        private readonly System.Windows.Forms.Timer thumbnailTimer = new System.Windows.Forms.Timer();
+        private readonly MainWindowAspectRatio aspectRatio;
+        private InternalWindowStates internalWindowState = InternalWindowStates.Windowed;
+        private Rectangle windowedBounds;
+        private bool resizingEnabled = true;
+        private bool sessionClosing;
+
+        public event EventHandler MinimizedEvent;
+
+        internal event EventHandler<ThumbnailEventArgs> ThumbnailChange;
+
         internal MainWindow(string icaFileContent)
         {
             IcaFile = new IniFile(icaFileContent);
             string application = IcaFile.GetSectionKeys("ApplicationServers").FirstOrDefault() ?? string.Empty;
             SessionName = IcaFile.GetValue(application, "Title") ?? application;
             Text = SessionName;
+            TransactionId = IcaFile.GetValue(application, "TransactionId");
+
+            perDesktopSettings = new PerDesktopSettings(SessionName);
+            globalSettings = new GlobalSettings();
+            engine = new SessionEngine(this, IcaFile.GetValue, IcaFile.GetBoolValue, application, OnEngineMessage);
+
+            sessionView = new SessionView(this) { Dock = DockStyle.Fill };
+            sizingScreen = new SizingScreen { Visible = false };
+            Controls.Add(sizingScreen);
+            Controls.Add(sessionView);
+            aspectRatio = new MainWindowAspectRatio(this, sessionView);
+            MinimumSize = new Size(320, 240);
+            ClientSize = engine.SessionSize;
+            if (perDesktopSettings.WindowedBounds.HasValue)
+            {
+                StartPosition = FormStartPosition.Manual;
+                Bounds = perDesktopSettings.WindowedBounds.Value;
+            }
+
+            sizingTimer.Interval = Math.Max(1, globalSettings.ResizeOverlayTimeMS);
+            sizingTimer.Tick += (sender, e) => HideSizingScreen();
+            thumbnailTimer.Interval = Math.Max(1, globalSettings.ThumbnailIntervalMS);
+            thumbnailTimer.Tick += (sender, e) => fetchThumbnail();
+            Thumbnails.Add(this);
         }
 
         internal IniFile IcaFile { get; }
 
         internal string SessionName { get; }
+
+        internal string TransactionId { get; }
+
+        internal SessionEngine Engine => engine;
+
+        internal bool SizingScreenShown => sizingScreen.Visible;
+
+        /// <summary>True once the engine has shown the session.</summary>
+        internal bool SessionShown { get; private set; }
+
+        /// <summary>
+        /// Windowed or full screen (Maximized), or minimized from either. Setting it moves the
+        /// window there and tells the session.
+        /// </summary>
+        public InternalWindowStates InternalWindowState
+        {
+            get => internalWindowState;
+            set
+            {
+                TraceModule<MyTraceModuleInstaller>.TraceInformation("MainWindow: {0} -> {1}", internalWindowState, value);
+                InternalWindowStates previous = internalWindowState;
+                internalWindowState = value;
+                switch (value)
+                {
+                    case InternalWindowStates.Maximized:
+                        if (previous == InternalWindowStates.Windowed)
+                        {
+                            windowedBounds = Bounds;
+                        }
+                        EnterFullScreen();
+                        break;
+                    case InternalWindowStates.Windowed:
+                        LeaveFullScreen();
+                        break;
+                    default:
+                        WindowState = FormWindowState.Minimized;
+                        MinimizedEvent?.Invoke(this, EventArgs.Empty);
+                        break;
+                }
+            }
+        }
+
+        /// <summary>The monitors the window lies on, in its client coordinates.</summary>
+        public IList<Rectangle> MonitorRectangles =>
+            new MonitorInfo(Bounds).Monitors.Select(r => RectangleToClient(r)).ToList();
+
+        /// <summary>The client area's inner sides and the window's outer sides, on the screen.</summary>
+        public IEnumerable<Edge> GetEdges()
+        {
+            var edges = new List<Edge>();
+            Edge.AddEdges(edges, RectangleToScreen(ClientRectangle), false, "Window");
+            Edge.AddEdges(edges, Bounds, true, "Window");
+            return edges;
+        }
+
+        /// <summary>Raises ThumbnailChange with a small picture of the session.</summary>
+        public void fetchThumbnail()
+        {
+            var thumbnail = new Bitmap(Math.Max(1, sessionView.Width / 4), Math.Max(1, sessionView.Height / 4));
+            using (Graphics graphics = Graphics.FromImage(thumbnail))
+            {
+                engine.Render(graphics, new Rectangle(Point.Empty, thumbnail.Size));
+            }
+            ThumbnailChange?.Invoke(this, new ThumbnailEventArgs(new ThumbnailData(this, SessionName, thumbnail)));
+        }
+
+        /// <summary>Closes the session the given way; the window closes when the session does.</summary>
+        internal void CloseSession(CloseAction action)
+        {
+            engine.Receive("UI2ENG_Close" + action, null);
+        }
+
+        /// <summary>
+        /// WM_SIZING: while the session cannot resize, the proposed window rectangle keeps the
+        /// session's aspect ratio.
+        /// </summary>
+        internal void OnSizing(ref RECT proposed, int edge)
+        {
+            if (!resizingEnabled)
+            {
+                aspectRatio.DoSizingWindow(ref proposed, edge, engine.SessionSize);
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == NativeMethods.WM_SIZING)
+            {
+                var proposed = (RECT)Marshal.PtrToStructure(m.LParam, typeof(RECT));
+                OnSizing(ref proposed, (int)m.WParam);
+                Marshal.StructureToPtr(proposed, m.LParam, false);
+                m.Result = (IntPtr)1;
+                return;
+            }
+            base.WndProc(ref m);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            engine.Receive("UI2ENG_WindowCreated", null);
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            windowedBounds = Bounds;
+            bool fullScreen = perDesktopSettings.ForceFullScreenStartup ?? globalSettings.ForceFullScreenStartup ?? false;
+            InternalWindowStates? saved = perDesktopSettings.InternalWindowState;
+            if (fullScreen || saved == InternalWindowStates.Maximized || saved == InternalWindowStates.MinimizedFromMaximized)
+            {
+                InternalWindowState = InternalWindowStates.Maximized;
+            }
+            thumbnailTimer.Start();
+        }
+
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+            engine.Receive("UI2ENG_UIWindowActivated", null);
+        }
+
+        protected override void OnDeactivate(EventArgs e)
+        {
+            base.OnDeactivate(e);
+            engine.Receive("UI2ENG_UIWindowDeactivated", null);
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (WindowState == FormWindowState.Minimized && internalWindowState < InternalWindowStates.MinimizedFromMaximized)
+            {
+                internalWindowState = internalWindowState == InternalWindowStates.Maximized
+                    ? InternalWindowStates.MinimizedFromMaximized : InternalWindowStates.MinimizedFromWindowed;
+                MinimizedEvent?.Invoke(this, EventArgs.Empty);
+            }
+            else if (WindowState != FormWindowState.Minimized && internalWindowState >= InternalWindowStates.MinimizedFromMaximized)
+            {
+                internalWindowState = internalWindowState == InternalWindowStates.MinimizedFromMaximized
+                    ? InternalWindowStates.Maximized : InternalWindowStates.Windowed;
+            }
+            if (IsHandleCreated && WindowState != FormWindowState.Minimized && FollowsWindowSize)
+            {
+                engine.Resize(sessionView.ClientSize);
+            }
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            if (!sessionClosing && !e.Cancel)
+            {
+                // The window closes once the session has closed.
+                e.Cancel = true;
+                CloseSession(CloseAction.Disconnect);
+            }
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            thumbnailTimer.Stop();
+            sizingTimer.Stop();
+            Thumbnails.Remove(this);
+            SaveSettings();
+            engine.Dispose();
+            base.OnFormClosed(e);
+        }
+
+        /// <summary>The session is sized to the window unless the display mode fits or shows it at its size.</summary>
+        private bool FollowsWindowSize =>
+            perDesktopSettings.displayMode != DisplayMode.Fit && perDesktopSettings.displayMode != DisplayMode.Large;
+
+        private void SaveSettings()
+        {
+            perDesktopSettings.InternalWindowState = internalWindowState;
+            perDesktopSettings.WindowedBounds = internalWindowState == InternalWindowStates.Windowed ? Bounds : windowedBounds;
+            perDesktopSettings.SessionSize = engine.SessionSize;
+            perDesktopSettings.Commit();
+        }
+
+        private void EnterFullScreen()
+        {
+            MonitorInfo monitors = globalSettings.AlwaysUseAllMonitorsForMaximize == true
+                ? new MonitorInfo(r => true)
+                : new MonitorInfo(Screen.FromControl(this).Bounds);
+            WindowState = FormWindowState.Normal;
+            FormBorderStyle = FormBorderStyle.None;
+            Bounds = monitors.Bounds;
+            // Only the monitors show the window, not the gaps between them.
+            var region = new Region(Rectangle.Empty);
+            foreach (Rectangle monitor in monitors.Monitors)
+            {
+                region.Union(new Rectangle(monitor.X - monitors.Bounds.X, monitor.Y - monitors.Bounds.Y, monitor.Width, monitor.Height));
+            }
+            Region = region;
+            engine.Receive("UI2ENG_Maximize", true);
+        }
+
+        private void LeaveFullScreen()
+        {
+            WindowState = FormWindowState.Normal;
+            Region = null;
+            FormBorderStyle = FormBorderStyle.Sizable;
+            TopMost = false;
+            if (!windowedBounds.IsEmpty)
+            {
+                Bounds = windowedBounds;
+            }
+            engine.Receive("UI2ENG_Maximize", false);
+        }
+
+        private void OnEngineMessage(string name, object argument)
+        {
+            var message = (WindowMessageType)Enum.Parse(typeof(WindowMessageType), name);
+            TraceModule<MyTraceModuleInstaller>.TraceInformation("MainWindow: {0} ({1})", message, argument);
+            switch (message)
+            {
+                case WindowMessageType.ENG2UI_Started:
+                    engine.Receive("UI2ENG_Started", null);
+                    break;
+                case WindowMessageType.ENG2UI_SessionShown:
+                    SessionShown = true;
+                    sessionView.Invalidate();
+                    break;
+                case WindowMessageType.ENG2UI_SessionResized:
+                    sessionView.Invalidate();
+                    break;
+                case WindowMessageType.ENG2UI_SessionSizeOrMoveInProgress:
+                    ShowSizingScreen();
+                    break;
+                case WindowMessageType.ENG2UI_ResizingEnabled:
+                case WindowMessageType.ENG2UI_ResizingDisabled:
+                    resizingEnabled = message == WindowMessageType.ENG2UI_ResizingEnabled;
+                    break;
+                case WindowMessageType.ENG2UI_EnableAppProtection:
+                    AppProtection.Enable(IcaFile);
+                    break;
+                case WindowMessageType.ENG2UI_TopMostChanged:
+                    TopMost = (bool)argument;
+                    break;
+                case WindowMessageType.ENG2UI_SessionClosing:
+                    sessionClosing = true;
+                    Close();
+                    break;
+            }
+        }
+
+        /// <summary>Covers the session with its last picture while it resizes.</summary>
+        private void ShowSizingScreen()
+        {
+            var picture = new Bitmap(Math.Max(1, sessionView.Width), Math.Max(1, sessionView.Height));
+            sessionView.DrawToBitmap(picture, new Rectangle(Point.Empty, picture.Size));
+            sizingScreen.sizingImage.Image?.Dispose();
+            sizingScreen.sizingImage.Image = picture;
+            sizingScreen.RenderRect = sessionView.Bounds;
+            sizingScreen.Location = sessionView.Location;
+            sizingScreen.Visible = true;
+            sizingScreen.BringToFront();
+            sizingTimer.Stop();
+            sizingTimer.Start();
+        }
+
+        private void HideSizingScreen()
+        {
+            sizingTimer.Stop();
+            sizingScreen.Visible = false;
+            sessionView.Invalidate();
+        }
+
+        /// <summary>The session's picture: sized to the window, fitted into it, or at the session's size.</summary>
+        private sealed class SessionView : Panel
+        {
+            private readonly MainWindow window;
+
+            public SessionView(MainWindow window)
+            {
+                this.window = window;
+                DoubleBuffered = true;
+                BackColor = Color.Black;
+            }
+
+            protected override void OnPaint(PaintEventArgs e)
+            {
+                base.OnPaint(e);
+                Size session = window.engine.SessionSize;
+                Rectangle target = ClientRectangle;
+                if (window.perDesktopSettings.displayMode == DisplayMode.Large)
+                {
+                    target = new Rectangle(Point.Empty, session);
+                }
+                else if (window.perDesktopSettings.displayMode == DisplayMode.Fit || !window.resizingEnabled)
+                {
+                    float scale = Math.Min((float)Width / session.Width, (float)Height / session.Height);
+                    var size = new Size((int)(session.Width * scale), (int)(session.Height * scale));
+                    target = new Rectangle((Width - size.Width) / 2, (Height - size.Height) / 2, size.Width, size.Height);
+                }
+                window.engine.Render(e.Graphics, target);
+            }
+        }
     }
 }

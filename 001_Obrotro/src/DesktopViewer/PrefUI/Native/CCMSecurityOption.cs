@@ -1,4 +1,4 @@
-namespace Obrotro.DesktopViewer.PrefUI.Native
+namespace Obrotro.DesktopViewer.Native
 {
     /// <summary>
     /// Values are sequential codes, not bit flags; do not combine them with OR.

@@ -1,4 +1,4 @@
-namespace Obrotro.DesktopViewer.PrefUI.Native
+namespace Obrotro.DesktopViewer.Native
 {
     /// <summary>
     /// Values match the Windows DPI_AWARENESS_CONTEXT pseudo-handles; they must not be renumbered.

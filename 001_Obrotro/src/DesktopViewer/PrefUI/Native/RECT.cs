@@ -1,4 +1,4 @@
-namespace Obrotro.DesktopViewer.PrefUI.Native
+namespace Obrotro.DesktopViewer.Native
 {
     /// <summary>
     /// Field order and int width must match the Win32 RECT layout, since a pointer to it is passed
@@ -10,5 +10,8 @@ namespace Obrotro.DesktopViewer.PrefUI.Native
         public int Top;
         public int Right;
         public int Bottom;
+
+        public int Width => Right - Left;
+        public int Height => Bottom - Top;
     }
 }

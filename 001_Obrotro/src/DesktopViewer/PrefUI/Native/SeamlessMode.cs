@@ -1,4 +1,4 @@
-namespace Obrotro.DesktopViewer.PrefUI.Native
+namespace Obrotro.DesktopViewer.Native
 {
     /// <summary>
     /// Class defines available seamless modes for use when calling ResumeSeamless

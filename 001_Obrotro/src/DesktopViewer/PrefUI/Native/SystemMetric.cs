@@ -1,4 +1,4 @@
-namespace Obrotro.DesktopViewer.PrefUI.Native
+namespace Obrotro.DesktopViewer.Native
 {
     /// <summary> System owned / managed metrics. Ex. Window Borders. Cursor Height.
     ///      </summary>

@@ -1,0 +1,178 @@
+// Stand-in for the remote-session engine (WFICALib). No remote session runs here: the engine
+// takes the launch file's values, draws a plain desktop picture naming the session, exchanges the
+// window messages a session would (by the names of Obrotro.Utility.WindowMessageType), takes the
+// keys sent to the session, and measures its connection by timing TCP connects to the launch
+// file's address.
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Net.Sockets;
+using System.Threading;
+using Obrotro.Diagnostics.Tracing;
+
+namespace WFICALib
+{
+    public sealed class SessionEngine : IDisposable
+    {
+        private const int DefaultPort = 1494;
+        private readonly ISynchronizeInvoke window;
+        private readonly Action<string, object> toWindow;
+        private readonly Func<string, string, string> launchValue;
+        private readonly Func<string, string, bool> launchFlag;
+        private readonly string application;
+        private bool started;
+        private bool closed;
+
+        /// <param name="window">Where the engine's messages are delivered, on its thread.</param>
+        /// <param name="launchValue">Reads a launch file value by section and name.</param>
+        /// <param name="launchFlag">Reads a launch file switch by section and name.</param>
+        /// <param name="application">The launch file's section of the session's application.</param>
+        /// <param name="toWindow">Takes an ENG2UI message's name and argument.</param>
+        public SessionEngine(ISynchronizeInvoke window, Func<string, string, string> launchValue, Func<string, string, bool> launchFlag, string application, Action<string, object> toWindow)
+        {
+            this.window = window;
+            this.launchValue = launchValue;
+            this.launchFlag = launchFlag;
+            this.application = application;
+            this.toWindow = toWindow;
+            SessionName = launchValue(application, "Title") ?? application;
+            Address = launchValue(application, "Address") ?? "";
+            TransactionId = launchValue(application, "TransactionId") ?? "";
+            // A launch that asks for a resolution gets a session of that fixed size.
+            int.TryParse(launchValue(application, "DesiredHRES"), out int width);
+            int.TryParse(launchValue(application, "DesiredVRES"), out int height);
+            ResizingEnabled = width <= 0 || height <= 0;
+            SessionSize = ResizingEnabled ? new Size(1024, 768) : new Size(width, height);
+            StartTime = DateTime.Now;
+        }
+
+        public string SessionName { get; }
+        public string Address { get; }
+        public string TransactionId { get; }
+        public DateTime StartTime { get; }
+        public Size SessionSize { get; private set; }
+        public bool ResizingEnabled { get; }
+        public bool Focused { get; private set; }
+        public bool FullScreen { get; private set; }
+        public string LastInput { get; private set; } = "";
+
+        /// <summary>Takes a UI2ENG message by its name, as a session would.</summary>
+        public void Receive(string message, object argument)
+        {
+            TraceModule.TraceInformation("Engine: received {0} ({1})", message, argument);
+            switch (message)
+            {
+                case "UI2ENG_WindowCreated":
+                    if (!started)
+                    {
+                        started = true;
+                        Send("ENG2UI_Started", null);
+                    }
+                    break;
+                case "UI2ENG_Started":
+                    Send(ResizingEnabled ? "ENG2UI_ResizingEnabled" : "ENG2UI_ResizingDisabled", null);
+                    Send("ENG2UI_SessionShown", SessionSize);
+                    if (launchFlag(application, "AppProtectionScreenCapture"))
+                    {
+                        Send("ENG2UI_EnableAppProtection", null);
+                    }
+                    break;
+                case "UI2ENG_UIWindowActivated":
+                case "UI2ENG_UIWindowDeactivated":
+                    Focused = message == "UI2ENG_UIWindowActivated";
+                    break;
+                case "UI2ENG_Maximize":
+                    FullScreen = (bool)argument;
+                    Send("ENG2UI_TopMostChanged", FullScreen);
+                    break;
+                case "UI2ENG_CloseDisconnect":
+                case "UI2ENG_CloseLogout":
+                    if (!closed)
+                    {
+                        closed = true;
+                        Send("ENG2UI_SessionClosing", message.Substring("UI2ENG_Close".Length));
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>Sizes the session to the window; the resize takes a moment, as a session's does.</summary>
+        public void Resize(Size size)
+        {
+            if (!ResizingEnabled || size == SessionSize || size.Width <= 0 || size.Height <= 0)
+            {
+                return;
+            }
+            Send("ENG2UI_SessionSizeOrMoveInProgress", true);
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                Thread.Sleep(300);
+                SessionSize = size;
+                Send("ENG2UI_SessionResized", size);
+            });
+        }
+
+        /// <summary>Keys sent to the session, such as "Ctrl+Alt+Del".</summary>
+        public void SendKeys(string keys)
+        {
+            LastInput = keys;
+            TraceModule.TraceInformation("Engine: session received keys {0}", keys);
+        }
+
+        /// <summary>Draws the session's desktop into the given rectangle.</summary>
+        public void Render(Graphics graphics, Rectangle bounds)
+        {
+            using var desktop = new SolidBrush(Color.FromArgb(0, 90, 158));
+            graphics.FillRectangle(desktop, bounds);
+            using var title = new Font(FontFamily.GenericSansSerif, Math.Max(8, bounds.Height / 14f), FontStyle.Bold, GraphicsUnit.Pixel);
+            using var detail = new Font(FontFamily.GenericSansSerif, Math.Max(6, bounds.Height / 32f), GraphicsUnit.Pixel);
+            var centre = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+            var upper = new RectangleF(bounds.X, bounds.Y, bounds.Width, bounds.Height * 0.55f);
+            var lower = new RectangleF(bounds.X, bounds.Y + bounds.Height * 0.55f, bounds.Width, bounds.Height * 0.3f);
+            graphics.DrawString(SessionName, title, Brushes.White, upper, centre);
+            string text = $"{Address}  {SessionSize.Width}x{SessionSize.Height}{(LastInput.Length > 0 ? "\nLast keys: " + LastInput : "")}";
+            graphics.DrawString(text, detail, Brushes.LightGray, lower, centre);
+        }
+
+        /// <summary>Milliseconds a TCP connect to the launch file's address takes; null when it fails.</summary>
+        public long? MeasureRoundTrip()
+        {
+            string[] parts = Address.Split(':');
+            int port = parts.Length > 1 && int.TryParse(parts[1], out int p) ? p : DefaultPort;
+            var watch = Stopwatch.StartNew();
+            try
+            {
+                using var client = new TcpClient();
+                if (!client.ConnectAsync(parts[0], port).Wait(3000))
+                {
+                    return null;
+                }
+                return watch.ElapsedMilliseconds;
+            }
+            catch (Exception ex)
+            {
+                TraceModule.TraceInformation("Engine: connect to {0} failed: {1}", Address, ex.GetBaseException().Message);
+                return null;
+            }
+        }
+
+        public void Dispose()
+        {
+            closed = true;
+        }
+
+        private void Send(string message, object argument)
+        {
+            TraceModule.TraceInformation("Engine: sending {0} ({1})", message, argument);
+            try
+            {
+                window.BeginInvoke(toWindow, new[] { message, argument });
+            }
+            catch (InvalidOperationException)
+            {
+                TraceModule.TraceInformation("Engine: the window is gone; {0} dropped", message);
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+/* Stand-in for user32.dll: the window calls the program makes. This host has one 96-DPI screen
+   without a digitizer, and window placement and layering are left to Mono's own window system. */
+#include <stdint.h>
+
+#define SM_CYSIZE 31
+#define SM_DIGITIZER 94
+
+uint32_t GetDpiForWindow(intptr_t hwnd)
+{
+    return 96;
+}
+
+int GetSystemMetrics(uint32_t index)
+{
+    return index == SM_CYSIZE ? 18 : 0; /* SM_DIGITIZER and the rest: none here */
+}
+
+int SetWindowPos(intptr_t hwnd, intptr_t after, int x, int y, int cx, int cy, uint32_t flags)
+{
+    return 1;
+}
+
+int SetLayeredWindowAttributes(intptr_t hwnd, uint32_t key, uint8_t alpha, uint32_t flags)
+{
+    return 1;
+}
+
+intptr_t GetWindow(intptr_t hwnd, uint32_t cmd)
+{
+    return 0; /* no window order is known here */
+}

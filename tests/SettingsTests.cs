@@ -1,0 +1,142 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using Obrotro.DesktopViewer;
+using Obrotro.DesktopViewer.Native;
+using Obrotro.DesktopViewer.Utilities;
+using Xunit;
+
+namespace CDViewer.Tests
+{
+    public class SettingsTests : IDisposable
+    {
+        private const string ApplicationKey = @"Software\Obrotro\XenDesktop\DesktopViewer";
+        private readonly string name = "Test " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public void Dispose()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(ApplicationKey + "\\" + name, false);
+        }
+
+        [Fact]
+        public void AStoreKeepsTypedValuesAndWritesOnlyWhenOpenedForWriting()
+        {
+            string file = Path.GetTempFileName();
+            foreach (string path in new[] { null, file })
+            {
+                DataStore writer = DataStore.Create(name, path, readOnlyAccess: true);
+                writer.SetSetting("Count", 42);
+                writer.SetSetting("On", true);
+                writer.SetSetting("Bounds", new Rectangle(1, 2, 3, 4));
+                writer.SetSetting("Text", "a=b");
+                writer.Commit();
+
+                DataStore reader = DataStore.Create(name, path, false);
+                Assert.Equal(42, reader.GetSetting("Count", typeof(int)));
+                Assert.Equal(true, reader.GetSetting("On", typeof(bool)));
+                Assert.Equal(new Rectangle(1, 2, 3, 4), reader.GetSetting("Bounds", typeof(Rectangle)));
+                Assert.Equal("a=b", reader.GetSetting("Text"));
+                Assert.Null(reader.GetSetting("Text", typeof(int)));
+                Assert.Null(reader.GetSetting("Missing", typeof(bool)));
+                Assert.Throws<InvalidOperationException>(() => reader.SetSetting("Count", 1));
+            }
+            Assert.Contains("Count=42", File.ReadAllLines(file));
+        }
+
+        [Fact]
+        public void TheMonitorLayoutRoundTripsThroughTheRegistryTextAndFallsBackToOneMonitor()
+        {
+            Registry.CurrentUser.CreateSubKey(ApplicationKey).Close();
+            var settings = new PerDesktopSettings(name);
+            settings.ArtificialMonitorLayout = new ArtificialMonitorLayout(new[]
+            {
+                new ArtificialMonitor(new RectangleF(0, 0, 0.5f, 1), 96),
+                new ArtificialMonitor(new RectangleF(0.5f, 0, 0.5f, 1), 144),
+            }, 1, true);
+            settings.Commit();
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ApplicationKey, true))
+            {
+                Assert.Equal("{2,1,junkdatatotrickbuginreceiver}", key.GetValue("MonitorTable"));
+                Assert.Equal("{50,0,100,100}:{50,0,100,100}:{144}", key.GetValue("MonitorTable_Monitor[1]"));
+            }
+
+            ArtificialMonitorLayout layout = new PerDesktopSettings(name).ArtificialMonitorLayout;
+            Assert.Equal(1, layout.PrimaryMonitor);
+            Assert.Equal(new RectangleF(0.5f, 0, 0.5f, 1), layout.ArtificialMonitors[1].LayoutRect);
+            Assert.Equal(144, layout.ArtificialMonitors[1].DPI);
+
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ApplicationKey, true))
+            {
+                key.SetValue("MonitorTable", "{9,0,x}");
+            }
+            Assert.Same(ArtificialMonitorLayout.OneMonitor, new PerDesktopSettings(name).ArtificialMonitorLayout);
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ApplicationKey, true))
+            {
+                foreach (string value in key.GetValueNames().Where(v => v.StartsWith("MonitorTable")))
+                {
+                    key.DeleteValue(value);
+                }
+            }
+        }
+
+        [Fact]
+        public void SizingKeepsTheRatioWithinTheMinimumAndTheMonitorFromEachEdge()
+        {
+            Ui.Run(() =>
+            {
+                using var outer = new System.Windows.Forms.Form { MinimumSize = new Size(220, 180), Size = new Size(420, 330) };
+                using var inner = new System.Windows.Forms.Panel { Size = new Size(400, 300) };
+                var ratio = new MainWindowAspectRatio(outer, inner);
+                var session = new Size(800, 400);
+                Assert.Equal(new Rectangle(0, 0, 1280, 1024), System.Windows.Forms.Screen.PrimaryScreen.Bounds);
+
+                RECT Sized(int left, int top, int right, int bottom, int edge)
+                {
+                    var rect = new RECT { Left = left, Top = top, Right = right, Bottom = bottom };
+                    ratio.DoSizingWindow(ref rect, edge, session);
+                    return rect;
+                }
+
+                // Right edge below the minimum height: grows back to it, centred on the old middle.
+                Assert.Equal((100, 160, 420, 340), Tuple(Sized(100, 100, 200, 400, 2)));
+                // Bottom edge past the monitor: as wide as the monitor, height from the ratio.
+                Assert.Equal((0, 0, 1280, 660), Tuple(Sized(0, 0, 420, 2000, 6)));
+                Assert.Equal((500, 140, 900, 360), Tuple(Sized(500, 100, 900, 400, 1)));
+                Assert.Equal((100, 380, 500, 600), Tuple(Sized(100, 100, 500, 600, 4)));
+            });
+        }
+
+        private static (int, int, int, int) Tuple(RECT r) => (r.Left, r.Top, r.Right, r.Bottom);
+
+        [Fact]
+        public void EdgesAreNamedByPrefixSideAndFacing()
+        {
+            var edges = new System.Collections.Generic.List<Edge>();
+            Edge.AddEdges(edges, new Rectangle(10, 20, 300, 200), true, "Window");
+            Edge.AddEdges(edges, new Rectangle(10, 20, 300, 200), false, "Window");
+            Edge bottom = edges.Single(e => e.Name == "WindowOuterBottom");
+            Assert.Equal(new Point(10, 220), bottom.Origin);
+            Assert.Equal(300, bottom.Length);
+            Assert.Equal(EdgeDirection.Down, bottom.Direction);
+            Assert.Equal(EdgeDirection.Down, edges.Single(e => e.Name == "WindowInnerTop").Direction);
+            Assert.Equal(200, edges.Single(e => e.Name == "WindowOuterRight").Length);
+        }
+
+        [Fact]
+        public void TheLaunchFileReadsSectionsInOrderAndItsSwitches()
+        {
+            var ini = new IniFile("; note\r\nloose=1\r\n[ApplicationServers]\r\nSecond=\r\nfirst=\r\n[second]\r\nA=On\r\nB=off\r\nC=2\r\nD=yes\r\nE=\r\n");
+            Assert.Equal(new[] { "Second", "first" }, ini.GetSectionKeys("applicationservers"));
+            Assert.Empty(ini.GetSectionKeys("Missing"));
+            Assert.True(ini.GetBoolValue("Second", "a"));
+            Assert.False(ini.GetBoolValue("Second", "B"));
+            Assert.True(ini.GetBoolValue("Second", "C"));
+            Assert.True(ini.GetBoolValue("Second", "D"));
+            Assert.False(ini.GetBoolValue("Second", "E"));
+            Assert.False(ini.GetBoolValue("Second", "Missing"));
+            Assert.Null(ini.GetValue("ApplicationServers", "loose"));
+        }
+    }
+}
