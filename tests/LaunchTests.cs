@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Obrotro.CDViewer;
+using Obrotro.DesktopViewer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -45,14 +46,14 @@ namespace CDViewer.Tests
             Assert.Equal(0, second.ExitCode);
             WaitFor(() => Titles().Contains("Stdin Desktop"));
 
-            foreach (Form window in Application.OpenForms.Cast<Form>().ToArray())
+            foreach (MainWindow window in Application.OpenForms.OfType<MainWindow>().ToArray())
             {
                 window.Invoke((Action)window.Close);
             }
             Assert.True(launcher.Wait(30000), "the server kept running after its last window closed");
         }
 
-        private static string[] Titles() => Application.OpenForms.Cast<Form>().Select(f => f.Text).ToArray();
+        private static string[] Titles() => Application.OpenForms.OfType<MainWindow>().Select(f => f.Text).ToArray();
 
         private static void WaitFor(Func<bool> condition)
         {

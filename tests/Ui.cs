@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Obrotro.DesktopViewer;
 using Xunit;
 
 namespace CDViewer.Tests
@@ -43,6 +45,7 @@ namespace CDViewer.Tests
                 }
                 catch (Exception ex)
                 {
+                    CloseAll();
                     task.SetException(ex);
                 }
             });
@@ -58,6 +61,21 @@ namespace CDViewer.Tests
             catch (AggregateException ex)
             {
                 ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+            }
+        }
+
+        /// <summary>Closes what a failed test left open, so the next test starts with no session.</summary>
+        private static void CloseAll()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                form.Close();
+            }
+            var watch = Stopwatch.StartNew();
+            while (Application.OpenForms.Cast<Form>().Any(f => f is MainWindow) && watch.ElapsedMilliseconds < 5000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
             }
         }
 

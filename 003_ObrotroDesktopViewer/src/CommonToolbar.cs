@@ -15,6 +15,7 @@ using Microsoft.Win32;
 using Obrotro.DesktopViewer.Properties;
 using Obrotro.DesktopViewer.Utilities;
 using Obrotro.Diagnostics.Tracing;
+using Windows.Win32.UI.WindowsAndMessaging;
 using static Obrotro.Diagnostics.Tracing.TraceModule<Obrotro.DesktopViewer.MyTraceModuleInstaller>;
 
 namespace Obrotro.DesktopViewer
@@ -756,22 +757,22 @@ namespace Obrotro.DesktopViewer
 
 
         /// <summary>
-        /// Returns null whenever the parent is not in the Windowed internal state, and null means
-        /// the toolbar is in windowed mode. The setter follows the same rule and ignores
-        /// assignments made in any other state, so it raises no change event then.
+        /// Returns null whenever the parent is in the Windowed internal state, and null means the
+        /// toolbar is in windowed mode. The setter follows the same rule and ignores assignments
+        /// made in that state, so it raises no change event then.
         /// </summary>
         public Screen ToolBarScreen
         {
             get
             {
-                if (this.parentDisplay.InternalWindowState != InternalWindowStates.Windowed)
+                if (this.parentDisplay.InternalWindowState == InternalWindowStates.Windowed)
                     return null;
 
                 return this._toolBarScreen;
             }
             private set
             {
-                if (this.parentDisplay.InternalWindowState == InternalWindowStates.Windowed)
+                if (this.parentDisplay.InternalWindowState != InternalWindowStates.Windowed)
                 {
                     this._toolBarScreen = value;
                     OnToolBarScreenChanged();
@@ -1142,7 +1143,7 @@ namespace Obrotro.DesktopViewer
         /// Chooses the monitor the full-screen toolbar sits on. The order of preference is: the
         /// saved screen if it is still visible inside the parent's region, then the primary screen,
         /// then the first other screen that is visible. The choice is written back to the
-        /// per-desktop settings. This only runs in the Windowed or MinimizedFromMaximized states,
+        /// per-desktop settings. This only runs in the Maximized or MinimizedFromMaximized states,
         /// and any failure leaves the toolbar in windowed placement.
         /// </summary>
         internal void SetToolBarScreen()
@@ -1151,7 +1152,7 @@ namespace Obrotro.DesktopViewer
             {
                 try
                 {
-                    if (parentDisplay.InternalWindowState == InternalWindowStates.Windowed ||
+                    if (parentDisplay.InternalWindowState == InternalWindowStates.Maximized ||
                         this.parentDisplay.InternalWindowState == InternalWindowStates.MinimizedFromMaximized)
                     {
                         // The saved location from settings is read only once per instance. After
@@ -1976,8 +1977,12 @@ namespace Obrotro.DesktopViewer
         private void HandleWmWindowPosChanged(ref Message m)
         {
             TraceVerbose("Received: {0}", m);
-            var pos = (WINDOWPOS)(Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS)));
-            TraceVerbose("    x = {0}, y = {1}, cx = {2}, cy = {3}, flags = {4:x}", pos.x, pos.y, pos.cx, pos.cy, pos.flags);
+            // Mono sends this message without a WINDOWPOS.
+            if (m.LParam != IntPtr.Zero)
+            {
+                var pos = (WINDOWPOS)(Marshal.PtrToStructure(m.LParam, typeof(WINDOWPOS)));
+                TraceVerbose("    x = {0}, y = {1}, cx = {2}, cy = {3}, flags = {4:x}", pos.x, pos.y, pos.cx, pos.cy, pos.flags);
+            }
             
             base.WndProc(ref m);
         }

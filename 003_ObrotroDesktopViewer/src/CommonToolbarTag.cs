@@ -530,7 +530,7 @@ internal class CommonToolbarTag : Form
 		components = new Container();
 		clickToolTip = new ToolTip(components);
 		gripBarImage = new PictureBox();
-		gripBarImage.BeginInit();
+		((ISupportInitialize)gripBarImage).BeginInit();
 		SuspendLayout();
 		clickToolTip.ShowAlways = true;
 		gripBarImage.Image = Resources._025_GrabBarUp90__h32bit_188x16whiteblocks;
@@ -566,7 +566,7 @@ internal class CommonToolbarTag : Form
 		base.MouseLeave += new EventHandler(this.CombinedMouseLeave);
 		base.MouseMove += new MouseEventHandler(this.Grip_MouseMove);
 		base.MouseUp += new MouseEventHandler(this.Grip_MouseUp);
-		gripBarImage.EndInit();
+		((ISupportInitialize)gripBarImage).EndInit();
 		ResumeLayout(false);
 	}
 }

@@ -36,6 +36,22 @@ namespace Obrotro.DesktopViewer
         private Rectangle windowedBounds;
         private bool resizingEnabled = true;
         private bool sessionClosing;
+        private CommonToolbar toolbar;
+        private readonly Dictionary<MainWindow, ToolbarButton> sessionButtons = new Dictionary<MainWindow, ToolbarButton>();
+
+        /// <summary>The key shortcuts the toolbar's Shortcuts menu sends to the session.</summary>
+        internal static readonly string[] Shortcuts = { "Ctrl+Esc", "Alt+Tab", "Alt+F4", "Ctrl+Shift+Esc" };
+
+        /// <summary>Asks for the connection details; FromSession tells a request of the session's own.</summary>
+        public class ShowDetailsEventArgs : EventArgs
+        {
+            public ShowDetailsEventArgs(bool fromSession)
+            {
+                FromSession = fromSession;
+            }
+
+            public bool FromSession { get; }
+        }
 
         public event EventHandler MinimizedEvent;
 
@@ -81,6 +97,8 @@ namespace Obrotro.DesktopViewer
 
         internal SessionEngine Engine => engine;
 
+        internal CommonToolbar Toolbar => toolbar;
+
         internal bool SizingScreenShown => sizingScreen.Visible;
 
         /// <summary>True once the engine has shown the session.</summary>
@@ -106,9 +124,11 @@ namespace Obrotro.DesktopViewer
                             windowedBounds = Bounds;
                         }
                         EnterFullScreen();
+                        ToolbarFollowsWindow(true);
                         break;
                     case InternalWindowStates.Windowed:
                         LeaveFullScreen();
+                        ToolbarFollowsWindow(false);
                         break;
                     default:
                         WindowState = FormWindowState.Minimized;
@@ -185,11 +205,21 @@ namespace Obrotro.DesktopViewer
             windowedBounds = Bounds;
             bool fullScreen = perDesktopSettings.ForceFullScreenStartup ?? globalSettings.ForceFullScreenStartup ?? false;
             InternalWindowStates? saved = perDesktopSettings.InternalWindowState;
+            CreateToolbar();
             if (fullScreen || saved == InternalWindowStates.Maximized || saved == InternalWindowStates.MinimizedFromMaximized)
             {
                 InternalWindowState = InternalWindowStates.Maximized;
             }
             thumbnailTimer.Start();
+        }
+
+        protected override void OnMove(EventArgs e)
+        {
+            base.OnMove(e);
+            if (toolbar != null && toolbar.Visible)
+            {
+                toolbar.RepositionBar();
+            }
         }
 
         protected override void OnActivated(EventArgs e)
@@ -222,6 +252,10 @@ namespace Obrotro.DesktopViewer
             {
                 engine.Resize(sessionView.ClientSize);
             }
+            if (toolbar != null && toolbar.Visible)
+            {
+                toolbar.RepositionBar();
+            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
@@ -239,7 +273,10 @@ namespace Obrotro.DesktopViewer
         {
             thumbnailTimer.Stop();
             sizingTimer.Stop();
+            Thumbnails.ThumbnailUpdateAvailable -= OnThumbnailUpdate;
             Thumbnails.Remove(this);
+            toolbar?.gripBar.Dispose();
+            toolbar?.Dispose();
             SaveSettings();
             engine.Dispose();
             base.OnFormClosed(e);
@@ -300,6 +337,7 @@ namespace Obrotro.DesktopViewer
                 case WindowMessageType.ENG2UI_SessionShown:
                     SessionShown = true;
                     sessionView.Invalidate();
+                    toolbar.ShowToolbar(false);
                     break;
                 case WindowMessageType.ENG2UI_SessionResized:
                     sessionView.Invalidate();
@@ -322,6 +360,81 @@ namespace Obrotro.DesktopViewer
                     Close();
                     break;
             }
+        }
+
+        /// <summary>Creates the toolbar and joins its buttons to the window and the session.</summary>
+        private void CreateToolbar()
+        {
+            toolbar = new CommonToolbar(this, perDesktopSettings, globalSettings);
+            toolbar.HomeButtonClick += (sender, e) => InternalWindowState = internalWindowState == InternalWindowStates.Maximized
+                ? InternalWindowStates.MinimizedFromMaximized : InternalWindowStates.MinimizedFromWindowed;
+            toolbar.CtrlAltDelClick += (sender, e) => engine.SendKeys("Ctrl+Alt+Del");
+            toolbar.RestoreButtonClick += (sender, e) => InternalWindowState = InternalWindowStates.Windowed;
+            toolbar.MaximiseButtonClick += (sender, e) => InternalWindowState = InternalWindowStates.Maximized;
+            toolbar.DisconnectButtonClick += (sender, e) => CloseSession(CloseAction.Disconnect);
+            toolbar.ShortcutButtonClick += (sender, e) => ShowShortcutsMenu((Control)sender);
+            foreach (string keys in Shortcuts)
+            {
+                toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => engine.SendKeys(keys));
+            }
+            toolbar.ShortcutsMenu.Renderer = new ModernRenderer();
+            Thumbnails.ThumbnailUpdateAvailable += OnThumbnailUpdate;
+            foreach (ThumbnailData session in Thumbnails.getAllThumbnails())
+            {
+                OnThumbnailUpdate(Thumbnails, new ThumbnailEventArgs(ThumbnailState.Add, session.SessionWindow));
+            }
+        }
+
+        private void ToolbarFollowsWindow(bool fullScreen)
+        {
+            if (toolbar != null)
+            {
+                toolbar.CommonToolBarMode = fullScreen ? CommonToolBarModes.Fullscreen : CommonToolBarModes.Windowed;
+                toolbar.gripBar.WindowModeChanged(fullScreen);
+            }
+        }
+
+        /// <summary>Opens the Shortcuts menu below its button.</summary>
+        internal void ShowShortcutsMenu(Control button)
+        {
+            toolbar.ShortcutsMenu.Show(button, new Point(0, button.Height));
+        }
+
+        /// <summary>Keeps one toolbar button per open session, with its thumbnail.</summary>
+        private void OnThumbnailUpdate(object sender, ThumbnailEventArgs e)
+        {
+            MainWindow session = e.Data.SessionWindow;
+            sessionButtons.TryGetValue(session, out ToolbarButton button);
+            switch (e.State)
+            {
+                case ThumbnailState.Add when button == null:
+                    button = CommonToolbar.CreateSessionButton(session == this);
+                    button.SetLabelText(session.SessionName);
+                    button.ButtonClick += (s, a) => session.BringForward();
+                    sessionButtons.Add(session, button);
+                    toolbar.SessionButtons.Add(button);
+                    break;
+                case ThumbnailState.Update when button != null:
+                    button.SetDesktopImage(e.Data.Bitmap, false);
+                    break;
+                case ThumbnailState.Remove when button != null:
+                    sessionButtons.Remove(session);
+                    toolbar.SessionButtons.Remove(button);
+                    button.Dispose();
+                    break;
+            }
+        }
+
+        /// <summary>Brings this session's window in front, restoring it when minimized.</summary>
+        internal void BringForward()
+        {
+            if (internalWindowState >= InternalWindowStates.MinimizedFromMaximized)
+            {
+                InternalWindowState = internalWindowState == InternalWindowStates.MinimizedFromMaximized
+                    ? InternalWindowStates.Maximized : InternalWindowStates.Windowed;
+            }
+            Activate();
+            BringToFront();
         }
 
         /// <summary>Covers the session with its last picture while it resizes.</summary>

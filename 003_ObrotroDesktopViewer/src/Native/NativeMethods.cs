@@ -82,3 +82,22 @@ namespace Obrotro.DesktopViewer.Native
         public static extern TelemetryError WrapperTelemetryContextDestroy(IntPtr context);
     }
 }
+
+namespace Obrotro.DesktopViewer.Native
+{
+    internal static class WindowsMessageConstants
+    {
+        public const int WM_ENTERSIZEMOVE = NativeMethods.WM_ENTERSIZEMOVE;
+        public const int WM_EXITSIZEMOVE = NativeMethods.WM_EXITSIZEMOVE;
+        public const int WM_DPICHANGED = NativeMethods.WM_DPICHANGED;
+    }
+
+    /// <summary>The WM_WTSSESSION_CHANGE reasons.</summary>
+    internal enum SessionState
+    {
+        WTS_CONSOLE_CONNECT = 1,
+        WTS_CONSOLE_DISCONNECT = 2,
+        WTS_REMOTE_CONNECT = 3,
+        WTS_REMOTE_DISCONNECT = 4,
+    }
+}
