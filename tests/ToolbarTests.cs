@@ -36,6 +36,10 @@ namespace CDViewer.Tests
             typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
 
+        internal static void Raise(Control control, string handler) =>
+            typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty });
+
         private static void Close(params MainWindow[] windows)
         {
             foreach (MainWindow window in windows)
@@ -58,6 +62,8 @@ namespace CDViewer.Tests
                 Ui.Pump(() => toolbar.GripBarDown && toolbar.Location == toolbar.ToolbarCenteredDownPosition());
                 Assert.Equal(window.PointToScreen(Point.Empty).Y, toolbar.Top);
                 Assert.Equal(toolbar.Bottom, toolbar.gripBar.Top);
+                Raise(toolbar, "OnMouseEnter");
+                Raise(toolbar, "OnMouseLeave");
 
                 Click(toolbar.gripBar.gripBarImage);
                 Ui.Pump(() => !toolbar.GripBarDown && toolbar.Location == toolbar.ToolbarCenteredPosition());

@@ -1576,13 +1576,11 @@ namespace Obrotro.DesktopViewer
         void MouseEnterHandler(object sender, EventArgs e)
         {
             this.giantToolbar_MouseEnter(sender, e);
-            base.OnMouseEnter(e);
         }
 
         void MouseLeaveHandler(object sender, EventArgs e)
         {
             this.giantToolbar_MouseLeave(sender, e);
-            base.OnMouseLeave(e);
         }
 
         public IList<ToolbarButton> SessionButtons

@@ -368,14 +368,14 @@ namespace Obrotro.DesktopViewer
             toolbar = new CommonToolbar(this, perDesktopSettings, globalSettings);
             toolbar.HomeButtonClick += (sender, e) => InternalWindowState = internalWindowState == InternalWindowStates.Maximized
                 ? InternalWindowStates.MinimizedFromMaximized : InternalWindowStates.MinimizedFromWindowed;
-            toolbar.CtrlAltDelClick += (sender, e) => engine.SendKeys("Ctrl+Alt+Del");
+            toolbar.CtrlAltDelClick += (sender, e) => SendKeys("Ctrl+Alt+Del");
             toolbar.RestoreButtonClick += (sender, e) => InternalWindowState = InternalWindowStates.Windowed;
             toolbar.MaximiseButtonClick += (sender, e) => InternalWindowState = InternalWindowStates.Maximized;
             toolbar.DisconnectButtonClick += (sender, e) => CloseSession(CloseAction.Disconnect);
             toolbar.ShortcutButtonClick += (sender, e) => ShowShortcutsMenu((Control)sender);
             foreach (string keys in Shortcuts)
             {
-                toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => engine.SendKeys(keys));
+                toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => SendKeys(keys));
             }
             toolbar.ShortcutsMenu.Renderer = new ModernRenderer();
             Thumbnails.ThumbnailUpdateAvailable += OnThumbnailUpdate;
@@ -383,6 +383,13 @@ namespace Obrotro.DesktopViewer
             {
                 OnThumbnailUpdate(Thumbnails, new ThumbnailEventArgs(ThumbnailState.Add, session.SessionWindow));
             }
+        }
+
+        /// <summary>Sends keys to the session, which then shows them.</summary>
+        private void SendKeys(string keys)
+        {
+            engine.SendKeys(keys);
+            sessionView.Invalidate();
         }
 
         private void ToolbarFollowsWindow(bool fullScreen)
@@ -433,6 +440,10 @@ namespace Obrotro.DesktopViewer
                 InternalWindowState = internalWindowState == InternalWindowStates.MinimizedFromMaximized
                     ? InternalWindowStates.Maximized : InternalWindowStates.Windowed;
             }
+            // Raised over a full-screen session, which is top-most, then left as top-most as its state makes it.
+            bool topMost = TopMost;
+            TopMost = true;
+            TopMost = topMost;
             Activate();
             BringToFront();
         }
