@@ -23,6 +23,7 @@ namespace WFICALib
         private readonly string application;
         private bool started;
         private bool closed;
+        private int lastScore;
 
         /// <param name="window">Where the engine's messages are delivered, on its thread.</param>
         /// <param name="launchValue">Reads a launch file value by section and name.</param>
@@ -135,26 +136,42 @@ namespace WFICALib
             graphics.DrawString(text, detail, Brushes.LightGray, lower, centre);
         }
 
-        /// <summary>Milliseconds a TCP connect to the launch file's address takes; null when it fails.</summary>
-        public long? MeasureRoundTrip()
+        /// <summary>
+        /// Measures the connection as the session's strength indicator does: the time a TCP
+        /// connect to the launch file's address takes. A failed connect reports the connection
+        /// interrupted; a score that falls to poor or interrupted asks the window to show the
+        /// connection details.
+        /// </summary>
+        public ConnectionReport Measure()
         {
             string[] parts = Address.Split(':');
             int port = parts.Length > 1 && int.TryParse(parts[1], out int p) ? p : DefaultPort;
+            var report = new ConnectionReport { RemoteHost = parts[0], Protocol = "TCP", Score = 5 };
             var watch = Stopwatch.StartNew();
             try
             {
                 using var client = new TcpClient();
-                if (!client.ConnectAsync(parts[0], port).Wait(3000))
+                if (client.ConnectAsync(parts[0], port).Wait(3000))
                 {
-                    return null;
+                    report.RoundTripMilliseconds = watch.ElapsedMilliseconds;
+                    report.LocalAddress = ((System.Net.IPEndPoint)client.Client.LocalEndPoint).Address.ToString();
+                    long rtt = watch.ElapsedMilliseconds;
+                    report.Score = rtt < 50 ? 4 : rtt < 150 ? 3 : rtt < 300 ? 2 : 1;
                 }
-                return watch.ElapsedMilliseconds;
             }
             catch (Exception ex)
             {
                 TraceModule.TraceInformation("Engine: connect to {0} failed: {1}", Address, ex.GetBaseException().Message);
-                return null;
             }
+            if (report.Score <= 1 || report.Score == 5)
+            {
+                if (lastScore != report.Score && lastScore != 0)
+                {
+                    Send("ENG2UI_ShowConnectionDetailsRequested", report.Score);
+                }
+            }
+            lastScore = report.Score;
+            return report;
         }
 
         public void Dispose()
@@ -174,5 +191,15 @@ namespace WFICALib
                 TraceModule.TraceInformation("Engine: the window is gone; {0} dropped", message);
             }
         }
+    }
+
+    /// <summary>One measurement of the session's connection; Score runs 1 (poor) to 4 (excellent), 5 is interrupted.</summary>
+    public sealed class ConnectionReport
+    {
+        public int Score { get; set; }
+        public long? RoundTripMilliseconds { get; set; }
+        public string LocalAddress { get; set; } = "";
+        public string RemoteHost { get; set; } = "";
+        public string Protocol { get; set; } = "";
     }
 }

@@ -808,6 +808,7 @@ _________________________________________
 			this.MinimizeBox = false;
 			this.Name = "ConnectionDetailsDialog";
 			this.ShowInTaskbar = false;
+			this.VisibleChanged += new System.EventHandler(this.ConnectionDetailsDialog_VisibleChanged);
 			this.tableRemoteLayoutPanel.ResumeLayout(false);
 			this.tableRemoteLayoutPanel.PerformLayout();
 			this.tableLayoutPanel2.ResumeLayout(false);

@@ -37,6 +37,9 @@ namespace Obrotro.DesktopViewer
         private bool resizingEnabled = true;
         private bool sessionClosing;
         private CommonToolbar toolbar;
+        private ConnectionDetailsDialog detailsDialog;
+        private CCM_CONNECTION_STRENGTH_METRICS metrics;
+        private readonly System.Windows.Forms.Timer metricsTimer = new System.Windows.Forms.Timer { Interval = 5000 };
         private readonly Dictionary<MainWindow, ToolbarButton> sessionButtons = new Dictionary<MainWindow, ToolbarButton>();
 
         /// <summary>The key shortcuts the toolbar's Shortcuts menu sends to the session.</summary>
@@ -98,6 +101,8 @@ namespace Obrotro.DesktopViewer
         internal SessionEngine Engine => engine;
 
         internal CommonToolbar Toolbar => toolbar;
+
+        internal ConnectionDetailsDialog DetailsDialog => detailsDialog;
 
         internal bool SizingScreenShown => sizingScreen.Visible;
 
@@ -273,6 +278,8 @@ namespace Obrotro.DesktopViewer
         {
             thumbnailTimer.Stop();
             sizingTimer.Stop();
+            metricsTimer.Stop();
+            detailsDialog?.Dispose();
             Thumbnails.ThumbnailUpdateAvailable -= OnThumbnailUpdate;
             Thumbnails.Remove(this);
             toolbar?.gripBar.Dispose();
@@ -338,6 +345,13 @@ namespace Obrotro.DesktopViewer
                     SessionShown = true;
                     sessionView.Invalidate();
                     toolbar.ShowToolbar(false);
+                    StartConnectionStrength();
+                    break;
+                case WindowMessageType.ENG2UI_ShowConnectionDetailsRequested:
+                    if (GlobalSettings.FeatureFlags.ConnectionStrengthIndicatorNotification.IsEnabled)
+                    {
+                        ShowConnectionDetails(new ShowDetailsEventArgs(true));
+                    }
                     break;
                 case WindowMessageType.ENG2UI_SessionResized:
                     sessionView.Invalidate();
@@ -373,6 +387,7 @@ namespace Obrotro.DesktopViewer
             toolbar.MaximiseButtonClick += (sender, e) => InternalWindowState = InternalWindowStates.Maximized;
             toolbar.DisconnectButtonClick += (sender, e) => CloseSession(CloseAction.Disconnect);
             toolbar.ShortcutButtonClick += (sender, e) => ShowShortcutsMenu((Control)sender);
+            toolbar.ConnectionDetailsButtonClick += (sender, e) => ShowConnectionDetails(e);
             foreach (string keys in Shortcuts)
             {
                 toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => SendKeys(keys));
@@ -383,6 +398,89 @@ namespace Obrotro.DesktopViewer
             {
                 OnThumbnailUpdate(Thumbnails, new ThumbnailEventArgs(ThumbnailState.Add, session.SessionWindow));
             }
+        }
+
+        /// <summary>
+        /// With the connection strength flag and the toolbar's Connection option on, shows the
+        /// connection button and keeps it fed with the engine's measurements.
+        /// </summary>
+        private void StartConnectionStrength()
+        {
+            if (metricsTimer.Enabled || !GlobalSettings.FeatureFlags.ConnectionStrengthIndicator.IsEnabled || !globalSettings.Toolbar.IsOptionEnabled("Connection"))
+            {
+                return;
+            }
+            toolbar.ShowConnectionDetailsButton();
+            metricsTimer.Tick += (sender, e) => MeasureConnection();
+            metricsTimer.Start();
+            MeasureConnection();
+        }
+
+        private void MeasureConnection()
+        {
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                ConnectionReport report = engine.Measure();
+                try
+                {
+                    BeginInvoke((Action)(() => UpdateConnectionStrength(report)));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window closed while the connection was measured.
+                }
+            });
+        }
+
+        /// <summary>Turns the engine's measurement into the metrics the toolbar and the popup show.</summary>
+        internal void UpdateConnectionStrength(ConnectionReport report)
+        {
+            metrics = new CCM_CONNECTION_STRENGTH_METRICS
+            {
+                score = (ConnectionStrengthScore)report.Score,
+                contributingMetrics = report.RoundTripMilliseconds.HasValue ? (uint)ConnectionStrengthMetric.CONNECTION_STRENGTH_METRIC_ROUND_TRIP_TIME : 0,
+                roundTripTimeInMilliseconds = (ulong)(report.RoundTripMilliseconds ?? 0),
+                clientVersion = typeof(MainWindow).Assembly.GetName().Version.ToString(),
+                clientIP = report.LocalAddress,
+                remoteHostName = report.RemoteHost,
+                gatewayName = IcaFile.GetValue(IcaFile.GetSectionKeys("ApplicationServers").FirstOrDefault() ?? "", "SSLProxyHost"),
+                transportProtocol = report.Protocol.ToCharArray(),
+            };
+            toolbar.UpdateIcon(metrics.score);
+            string label = metrics.score == ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED
+                ? "Interrupted" : new[] { Properties.Resources.ConnectionStrengthStatus_Poor, Properties.Resources.ConnectionStrengthStatus_Fair, Properties.Resources.ConnectionStrengthStatus_Good, Properties.Resources.ConnectionStrengthStatus_Excellent }[report.Score - 1];
+            toolbar.UpdateConnectionDetailsButton(Properties.Resources.ConnectionDetailsButtonTooltip + ": " + label, true);
+            if (metrics.score != ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED)
+            {
+                detailsDialog?.UpdateConnectionStrengthMetrics(metrics);
+            }
+        }
+
+        /// <summary>
+        /// Opens the popup under the connection button; a click on the button while the popup is
+        /// open closes it instead.
+        /// </summary>
+        internal void ShowConnectionDetails(ShowDetailsEventArgs e)
+        {
+            if (metrics.score == 0)
+            {
+                return;
+            }
+            if (detailsDialog == null)
+            {
+                detailsDialog = new ConnectionDetailsDialog(engine.StartTime, TransactionId, metrics) { Owner = this };
+                detailsDialog.HideDetails();
+            }
+            else if (!e.FromSession && (detailsDialog.Visible || toolbar.IsMouseClickInsideCSIToolbarIcon(detailsDialog.mousePositionOnCSIDeactivate)))
+            {
+                // The click that took the focus from the popup has already closed it.
+                detailsDialog.Visible = false;
+                detailsDialog.mousePositionOnCSIDeactivate = Point.Empty;
+                return;
+            }
+            detailsDialog.Location = new Point(toolbar.GetConnectionStrengthButtonCenterX() - detailsDialog.Width / 2, toolbar.Bottom);
+            detailsDialog.Show();
+            detailsDialog.Activate();
         }
 
         /// <summary>Sends keys to the session, which then shows them.</summary>
