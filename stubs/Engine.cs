@@ -20,6 +20,8 @@ namespace WFICALib
         private readonly Action<string, object> toWindow;
         private readonly Func<string, string, string> launchValue;
         private readonly Func<string, string, bool> launchFlag;
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<uint, SessionEngine> sessions = new System.Collections.Concurrent.ConcurrentDictionary<uint, SessionEngine>();
+        private static int lastSessionId;
         private readonly string application;
         private bool started;
         private bool closed;
@@ -46,7 +48,17 @@ namespace WFICALib
             ResizingEnabled = width <= 0 || height <= 0;
             SessionSize = ResizingEnabled ? new Size(1024, 768) : new Size(width, height);
             StartTime = DateTime.Now;
+            SessionId = (uint)Interlocked.Increment(ref lastSessionId);
+            sessions[SessionId] = this;
         }
+
+        /// <summary>The session's id for the connection manager's calls.</summary>
+        public uint SessionId { get; }
+
+        /// <summary>The launch file's section of the session's application.</summary>
+        public string Application => application;
+
+        public static SessionEngine Find(uint sessionId) => sessions.TryGetValue(sessionId, out SessionEngine engine) ? engine : null;
 
         public string SessionName { get; }
         public string Address { get; }
@@ -177,6 +189,7 @@ namespace WFICALib
         public void Dispose()
         {
             closed = true;
+            sessions.TryRemove(SessionId, out _);
         }
 
         private void Send(string message, object argument)

@@ -143,9 +143,16 @@ namespace Obrotro.Diagnostics.Tracing
     {
         private static readonly string Module = TraceSink.ModuleOf(typeof(T));
 
+        public class EntryExitTracker : Tracing.EntryExitTracker
+        {
+            internal EntryExitTracker(string method) : base(Module, method)
+            {
+            }
+        }
+
         public sealed class TC : EntryExitTracker
         {
-            internal TC(string method) : base(Module, method)
+            internal TC(string method) : base(method)
             {
             }
         }

@@ -17,6 +17,7 @@ namespace Obrotro.DesktopViewer.PrefUI;
 public static class AppReceiver
 {
     private static readonly bool _initialized;
+    private static bool _registered;
 
     /// <summary>
     /// Runs once per process, so an install made after this point is not seen.
@@ -35,7 +36,9 @@ public static class AppReceiver
         _initialized = true;
     }
 
-    private static bool Register(IntPtr handle)
+    public static bool IsRegistered() => _registered;
+
+    public static bool Register(IntPtr handle)
     {
         if (!_initialized)
         {
@@ -58,6 +61,7 @@ public static class AppReceiver
             );
         }
 
+        _registered = isSuccess;
         return isSuccess;
     }
 
@@ -77,8 +81,12 @@ public static class AppReceiver
         NativeMethods.UnRegisterAppMonitor();
     }
 
-    private static void ShowSimpleNotification(
-        string title, string text, IntPtr onclickhandler
+    /// <summary>
+    /// The notification belongs to the given registered window, or to a hidden form of its own
+    /// when the handle is zero.
+    /// </summary>
+    public static void ShowSimpleNotification(
+        IntPtr handle, string title, string text, IntPtr onclickhandler
     )
     {
         if (!_initialized)
@@ -89,15 +97,15 @@ public static class AppReceiver
             return;
         }
 
-        // Each notification runs on a thread-pool thread with its own hidden form, which is
-        // registered before Bubble is called. Failures are only traced and never reach the caller.
+        // Each notification runs on a thread-pool thread; without a window of the caller's it gets its
+        // own hidden form, which is registered before Bubble is called. Failures are only traced and never reach the caller.
         // The form is disposed once Bubble returns.
         Task.Run(() =>
         {
             try
             {
                 using Form form = new();
-                if (!Register(form.Handle))
+                if (handle == IntPtr.Zero && !Register(handle = form.Handle))
                 {
                     throw new Exception(
                         "Failed to register with AppReceiver."
@@ -108,7 +116,7 @@ public static class AppReceiver
                     "Showing AppReceiver notification."
                 );
                 NativeMethods.Bubble(
-                    form.Handle, title, text, onclickhandler
+                    handle, title, text, onclickhandler
                 );
             }
             catch (Exception e)
@@ -125,6 +133,7 @@ public static class AppReceiver
         // Native code gets only a pointer, and the pointer does not keep the delegate alive. The
         // caller must keep a reference to it for as long as a click may arrive.
         ShowSimpleNotification(
+            IntPtr.Zero,
             BrandingHelperUI.BrandingHelperUI.BrandName,
             string.Format(
                 Resources.UsbInsertNotificationMessage,

@@ -51,8 +51,8 @@ partial class ArtificialMonitorLayoutPage
         flowLayoutPanel_row2 = new FlowLayoutPanel();
         flowLayoutPanel_row3 = new FlowLayoutPanel();
         flowLayoutPanel_row3col1 = new FlowLayoutPanel();
-        horizontalRadioButton = new GalretiaRadioButton();
-        verticalRadioButton = new GalretiaRadioButton();
+        horizontalRadioButton = new CtxRadioButton();
+        verticalRadioButton = new CtxRadioButton();
         flowLayoutPanel_row3col2 = new FlowLayoutPanel();
         resetDrawingBoardButton = new Button();
         flowLayoutPanel_container.SuspendLayout();
@@ -167,8 +167,8 @@ partial class ArtificialMonitorLayoutPage
     private FlowLayoutPanel flowLayoutPanel_row2;
     private FlowLayoutPanel flowLayoutPanel_row3;
     private FlowLayoutPanel flowLayoutPanel_row3col1;
-    private GalretiaRadioButton horizontalRadioButton;
+    private CtxRadioButton horizontalRadioButton;
     private FlowLayoutPanel flowLayoutPanel_row3col2;
     private Button resetDrawingBoardButton;
-    private GalretiaRadioButton verticalRadioButton;
+    private CtxRadioButton verticalRadioButton;
 }

@@ -6,7 +6,6 @@ namespace Obrotro.DesktopViewer.PrefUI
 	using System.Drawing;
 	using System.Windows.Forms;
 	using TCBase = Obrotro.Diagnostics.Tracing.TC;
-	using MyTraceModuleInstaller = Obrotro.RedirectionManager.TraceModuleInitializer.TraceModuleInstaller;
 
 	partial class DisplayPage : PreferencesPage
 	{

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Obrotro.Diagnostics.Tracing;
 using Obrotro.CCM.ClientLibrary;
+using Obrotro.DesktopViewer.Native;
 
 namespace Obrotro.DesktopViewer.PrefUI;
 
@@ -46,7 +47,7 @@ internal partial class FileAccessPage : PreferencesPage
         using var perfScope = Log.TraceEntryExit();
         int iSetting;
         // The value arrives as one integer; SetAbsoluteValue splits it into the fields read below.
-        CcmSdk.GetSecuritySettings(_CcmSessionId, CCMSecurityOption.LocalDrive, out iSetting);
+        CcmSdk.GetSecuritySettings(_CcmSessionId, CCMSecurityOption.FileAccess, out iSetting);
         _SecuritySettings.SetAbsoluteValue(iSetting);
         buttonNoAccess.Enabled = _SecuritySettings.Enabled;
         buttonPrompt.Enabled = _SecuritySettings.Enabled;
@@ -100,7 +101,7 @@ internal partial class FileAccessPage : PreferencesPage
         }
         if (_SecuritySettings.Enabled && bNeedsSaving)
         {
-            CcmSdk.SetSecuritySettings(_CcmSessionId, CCMSecurityOption.LocalDrive, _SecuritySettings.GetAbsoluteValue());
+            CcmSdk.SetSecuritySettings(_CcmSessionId, CCMSecurityOption.FileAccess, _SecuritySettings.GetAbsoluteValue());
         }
     }
 

@@ -160,7 +160,7 @@ public partial class PreferencesDialog : Form
 		CenterInParent();
 
 		// Owner window must keep Z-order control
-		ShowDialog(new Win32WindowHandle(parentWnd));
+		ShowDialog(new WindowHandle(parentWnd));
 	}
 
 	/// <summary>

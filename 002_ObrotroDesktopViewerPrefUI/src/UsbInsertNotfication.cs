@@ -6,7 +6,6 @@ namespace Obrotro.DesktopViewer.PrefUI
     using System.Threading;
     using Obrotro.Diagnostics.Tracing;
     using Obrotro.RedirectionManager;
-    using BrandingHelperUI;
 
     /// <summary>
     /// Class adding tooltip notification to support UsbInsertDialot dialog

@@ -38,6 +38,7 @@ namespace Obrotro.DesktopViewer
         private bool sessionClosing;
         private CommonToolbar toolbar;
         private ConnectionDetailsDialog detailsDialog;
+        private Obrotro.RedirectionManager.Controller redirection;
         private CCM_CONNECTION_STRENGTH_METRICS metrics;
         private readonly System.Windows.Forms.Timer metricsTimer = new System.Windows.Forms.Timer { Interval = 5000 };
         private readonly Dictionary<MainWindow, ToolbarButton> sessionButtons = new Dictionary<MainWindow, ToolbarButton>();
@@ -388,6 +389,7 @@ namespace Obrotro.DesktopViewer
             toolbar.DisconnectButtonClick += (sender, e) => CloseSession(CloseAction.Disconnect);
             toolbar.ShortcutButtonClick += (sender, e) => ShowShortcutsMenu((Control)sender);
             toolbar.ConnectionDetailsButtonClick += (sender, e) => ShowConnectionDetails(e);
+            toolbar.PreferencesButtonClick += (sender, e) => ShowPreferences();
             foreach (string keys in Shortcuts)
             {
                 toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => SendKeys(keys));
@@ -481,6 +483,25 @@ namespace Obrotro.DesktopViewer
             detailsDialog.Location = new Point(toolbar.GetConnectionStrengthButtonCenterX() - detailsDialog.Width / 2, toolbar.Bottom);
             detailsDialog.Show();
             detailsDialog.Activate();
+        }
+
+        /// <summary>The session's redirection managers, made once the window has its handle.</summary>
+        internal Obrotro.RedirectionManager.Controller Redirection => redirection ??= new Obrotro.RedirectionManager.Controller(Handle, true);
+
+        /// <summary>
+        /// Opens the preferences for this session, centred on the window and owned by it; the
+        /// display mode chosen there is the session's from then on.
+        /// </summary>
+        internal void ShowPreferences()
+        {
+            using (var dialog = new PrefUI.PreferencesDialog(engine.SessionId, SessionName, Redirection))
+            {
+                Rectangle bounds = Bounds;
+                dialog.CtxShowDialog(Handle, bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
+            }
+            perDesktopSettings.displayMode = new Obrotro.Settings.Library.DesktopSettings(engine.SessionId).DisplayMode;
+            sessionView.Invalidate();
+            OnResize(EventArgs.Empty);
         }
 
         /// <summary>Sends keys to the session, which then shows them.</summary>

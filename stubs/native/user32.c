@@ -29,3 +29,18 @@ intptr_t GetWindow(intptr_t hwnd, uint32_t cmd)
 {
     return 0; /* no window order is known here */
 }
+
+int SetForegroundWindow(intptr_t hwnd)
+{
+    return 1; /* Mono raises its own windows */
+}
+
+intptr_t GetWindowDpiAwarenessContext(intptr_t hwnd)
+{
+    return -3; /* per-monitor aware, as the process asked */
+}
+
+int GetAwarenessFromDpiAwarenessContext(intptr_t context)
+{
+    return context == -3 || context == -4 ? 2 : context == -2 ? 1 : context == -1 ? 0 : -1;
+}

@@ -27,6 +27,14 @@ namespace Obrotro.DesktopViewer.Native
         TokenElevationType = 18,
     }
 
+    internal enum DPI_AWARENESS
+    {
+        DPI_AWARENESS_INVALID = -1,
+        DPI_AWARENESS_UNAWARE = 0,
+        DPI_AWARENESS_SYSTEM_AWARE = 1,
+        DPI_AWARENESS_PER_MONITOR_AWARE = 2,
+    }
+
     internal static class NativeMethods
     {
         public const int WM_ENTERSIZEMOVE = 0x0231;
@@ -50,6 +58,30 @@ namespace Obrotro.DesktopViewer.Native
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, SetWindowPosFlags uFlags);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetWindowDpiAwarenessContext(IntPtr hwnd);
+
+        [DllImport("user32.dll")]
+        public static extern DPI_AWARENESS GetAwarenessFromDpiAwarenessContext(IntPtr value);
+
+        [DllImport("AppReceiverClient.dll")]
+        [return: MarshalAs(UnmanagedType.I1)]
+        public static extern bool IsAppReceiverInstalled();
+
+        [DllImport("AppReceiverClient.dll", CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.I1)]
+        public static extern bool RegisterAppMonitor(IntPtr hwnd, IntPtr reserved1, IntPtr reserved2, string appName);
+
+        [DllImport("AppReceiverClient.dll")]
+        public static extern void UnRegisterAppMonitor();
+
+        [DllImport("AppReceiverClient.dll", CharSet = CharSet.Unicode)]
+        public static extern void Bubble(IntPtr hwnd, string title, string text, IntPtr onClick);
 
         [DllImport("wtsapi32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]

@@ -1,4 +1,3 @@
-using Obrotro.PrefUI.Library;
 using Obrotro.Settings.Library;
 using System;
 using System.Security.Principal;
