@@ -23,7 +23,7 @@ internal class DevicesItem : UserControl
     {
         _usbManager = usbManager;
         usbDevice = device;
-        Size = new Size(760, 32);
+        Size = new Size(740, 32);
         _connect.Text = device.DisplayName;
         Controls.Add(_connect);
         Controls.Add(_state);
@@ -67,7 +67,7 @@ internal class DevicesItem : UserControl
 
     public void PerformCustomScale(float scale, float initialScale)
     {
-        Size = new Size((int)Math.Floor(760 * scale), (int)Math.Floor(32 * scale));
+        Size = new Size((int)Math.Floor(740 * scale), (int)Math.Floor(32 * scale));
         _connect.Font = new Font(Font.FontFamily, 9f * scale / initialScale);
         _state.Location = new Point((int)Math.Floor(420 * scale), (int)Math.Floor(8 * scale));
     }
