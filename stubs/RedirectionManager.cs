@@ -67,12 +67,21 @@ namespace Obrotro.RedirectionManager
     public sealed class UsbManager
     {
         private readonly Dictionary<string, UsbDevice> devices = new Dictionary<string, UsbDevice>();
+        private readonly HashSet<string> announced = new HashSet<string>();
+        private readonly HashSet<string> signalled = new HashSet<string>();
+        private readonly System.Threading.Timer watch;
         private UsbDevice[] insertList = new UsbDevice[0];
 
         internal UsbManager(IntPtr parent)
         {
             Parent = parent;
+            // Devices present when the session starts are not inserted ones.
+            announced.UnionWith(ListDevices().Select(d => d.DeviceId));
+            watch = new System.Threading.Timer(_ => Watch(), null, 1000, 1000);
         }
+
+        /// <summary>Raised, on a worker thread, when devices are inserted.</summary>
+        public event EventHandler DevicesInserted;
 
         public IntPtr Parent { get; }
 
@@ -90,8 +99,11 @@ namespace Obrotro.RedirectionManager
 
         public UsbDevice[] ListDevices()
         {
-            Refresh();
-            return devices.Values.ToArray();
+            lock (devices)
+            {
+                Refresh();
+                return devices.Values.ToArray();
+            }
         }
 
         public bool AttachDevice(UsbDevice device) => Change(device, UsbDeviceConnectionStatus.Connected);
@@ -99,7 +111,28 @@ namespace Obrotro.RedirectionManager
         public bool ReleaseDevice(UsbDevice device) => Change(device, UsbDeviceConnectionStatus.NotConnected);
 
         /// <summary>The devices inserted since the last call, as not yet attached.</summary>
-        public UsbDevice[] GetInsertList() => Refresh().ToArray();
+        public UsbDevice[] GetInsertList()
+        {
+            lock (announced)
+            {
+                UsbDevice[] inserted = ListDevices().Where(d => !announced.Contains(d.DeviceId)).ToArray();
+                announced.UnionWith(inserted.Select(d => d.DeviceId));
+                return inserted;
+            }
+        }
+
+        private void Watch()
+        {
+            lock (announced)
+            {
+                string[] inserted = ListDevices().Select(d => d.DeviceId).Where(id => !announced.Contains(id) && signalled.Add(id)).ToArray();
+                if (inserted.Length == 0)
+                {
+                    return;
+                }
+            }
+            DevicesInserted?.Invoke(this, EventArgs.Empty);
+        }
 
         public void SetInsertList(UsbDevice[] list) => insertList = list ?? new UsbDevice[0];
 
@@ -125,13 +158,12 @@ namespace Obrotro.RedirectionManager
             return true;
         }
 
-        /// <summary>Reads the device list; returns the devices not seen before.</summary>
-        private List<UsbDevice> Refresh()
+        /// <summary>Reads the device list.</summary>
+        private void Refresh()
         {
-            var added = new List<UsbDevice>();
             if (!IsActive())
             {
-                return added;
+                return;
             }
             var present = new HashSet<string>();
             foreach (string line in File.ReadAllLines(DeviceListFile))
@@ -152,7 +184,7 @@ namespace Obrotro.RedirectionManager
                 {
                     DeviceId = id,
                     DisplayName = fields[1].Trim(),
-                    ParentDisplayName = fields[2].Trim(),
+                    ParentDisplayName = fields[2].Trim().Length > 0 ? fields[2].Trim() : null,
                     GenericDevice = flags.Contains("generic"),
                     GUsbMode = flags.Contains("gusb"),
                     OptiVCEnabled = flags.Contains("optivc"),
@@ -162,13 +194,11 @@ namespace Obrotro.RedirectionManager
                         : flags.Contains("connected") ? UsbDeviceConnectionStatus.Connected : UsbDeviceConnectionStatus.NotConnected,
                 };
                 devices.Add(id, device);
-                added.Add(device);
             }
             foreach (string gone in devices.Keys.Where(id => !present.Contains(id)).ToList())
             {
                 devices.Remove(gone);
             }
-            return added;
         }
     }
 

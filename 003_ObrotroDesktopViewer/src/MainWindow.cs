@@ -39,6 +39,7 @@ namespace Obrotro.DesktopViewer
         private CommonToolbar toolbar;
         private ConnectionDetailsDialog detailsDialog;
         private Obrotro.RedirectionManager.Controller redirection;
+        private PrefUI.UsbInsertNotfication insertNotification;
         private CCM_CONNECTION_STRENGTH_METRICS metrics;
         private readonly System.Windows.Forms.Timer metricsTimer = new System.Windows.Forms.Timer { Interval = 5000 };
         private readonly Dictionary<MainWindow, ToolbarButton> sessionButtons = new Dictionary<MainWindow, ToolbarButton>();
@@ -281,6 +282,7 @@ namespace Obrotro.DesktopViewer
             sizingTimer.Stop();
             metricsTimer.Stop();
             detailsDialog?.Dispose();
+            insertNotification?.Dispose();
             Thumbnails.ThumbnailUpdateAvailable -= OnThumbnailUpdate;
             Thumbnails.Remove(this);
             toolbar?.gripBar.Dispose();
@@ -347,6 +349,7 @@ namespace Obrotro.DesktopViewer
                     sessionView.Invalidate();
                     toolbar.ShowToolbar(false);
                     StartConnectionStrength();
+                    StartUsb();
                     break;
                 case WindowMessageType.ENG2UI_ShowConnectionDetailsRequested:
                     if (GlobalSettings.FeatureFlags.ConnectionStrengthIndicatorNotification.IsEnabled)
@@ -390,6 +393,7 @@ namespace Obrotro.DesktopViewer
             toolbar.ShortcutButtonClick += (sender, e) => ShowShortcutsMenu((Control)sender);
             toolbar.ConnectionDetailsButtonClick += (sender, e) => ShowConnectionDetails(e);
             toolbar.PreferencesButtonClick += (sender, e) => ShowPreferences();
+            toolbar.UsbButtonClick += (sender, e) => ShowDeviceMenu((Control)sender);
             foreach (string keys in Shortcuts)
             {
                 toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => SendKeys(keys));
@@ -502,6 +506,36 @@ namespace Obrotro.DesktopViewer
             perDesktopSettings.displayMode = new Obrotro.Settings.Library.DesktopSettings(engine.SessionId).DisplayMode;
             sessionView.Invalidate();
             OnResize(EventArgs.Empty);
+        }
+
+        internal Obrotro.RedirectionManager.UsbManager Usb =>
+            (Obrotro.RedirectionManager.UsbManager)Redirection.GetManager(engine.SessionId, Obrotro.RedirectionManager.ManagerCategory.USB);
+
+        /// <summary>With an active USB manager, shows the USB button and offers inserted devices.</summary>
+        private void StartUsb()
+        {
+            if (insertNotification != null || !Usb.IsActive())
+            {
+                return;
+            }
+            toolbar.UsbButtonVisible = true;
+            insertNotification = new PrefUI.UsbInsertNotfication();
+            insertNotification.Initialize(engine.SessionId, Usb, IntPtr.Zero, true);
+            Usb.DevicesInserted += (sender, e) => BeginInvoke((Action)(() => insertNotification.ShowInsertNotification()));
+        }
+
+        internal PrefUI.UsbInsertNotfication InsertNotification => insertNotification;
+
+        /// <summary>Opens the device menu under the USB button.</summary>
+        internal PrefUI.DeviceMenu ShowDeviceMenu(Control button)
+        {
+            var menu = new PrefUI.DeviceMenu();
+            menu.Initialize(engine.SessionId, Usb);
+            menu.ManageButtonClicked += id => ShowPreferences();
+            menu.Closed += (sender, e) => toolbar.IgnoreFastUSBClick();
+            Point below = button.PointToScreen(new Point(0, button.Height));
+            menu.CtxShow(below.X, below.Y);
+            return menu;
         }
 
         /// <summary>Sends keys to the session, which then shows them.</summary>
