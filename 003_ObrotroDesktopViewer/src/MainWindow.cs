@@ -282,7 +282,11 @@ namespace Obrotro.DesktopViewer
             sizingTimer.Stop();
             metricsTimer.Stop();
             detailsDialog?.Dispose();
-            insertNotification?.Dispose();
+            if (insertNotification != null)
+            {
+                Usb.DevicesInserted -= OnDevicesInserted;
+                insertNotification.Dispose();
+            }
             Thumbnails.ThumbnailUpdateAvailable -= OnThumbnailUpdate;
             Thumbnails.Remove(this);
             toolbar?.gripBar.Dispose();
@@ -521,7 +525,19 @@ namespace Obrotro.DesktopViewer
             toolbar.UsbButtonVisible = true;
             insertNotification = new PrefUI.UsbInsertNotfication();
             insertNotification.Initialize(engine.SessionId, Usb, IntPtr.Zero, true);
-            Usb.DevicesInserted += (sender, e) => BeginInvoke((Action)(() => insertNotification.ShowInsertNotification()));
+            Usb.DevicesInserted += OnDevicesInserted;
+        }
+
+        private void OnDevicesInserted(object sender, EventArgs e)
+        {
+            try
+            {
+                BeginInvoke((Action)(() => insertNotification.ShowInsertNotification()));
+            }
+            catch (InvalidOperationException)
+            {
+                // The window closed as the devices came.
+            }
         }
 
         internal PrefUI.UsbInsertNotfication InsertNotification => insertNotification;
