@@ -71,6 +71,8 @@ namespace CDViewer.Tests
                 listener.Stop();
                 window.UpdateConnectionStrength(window.Engine.Measure());
                 Assert.Equal("Connection strength: Interrupted", ToolTip(button));
+                window.ShowConnectionDetails(new MainWindow.ShowDetailsEventArgs(true));
+                Assert.Equal("Excellent", Text(dialog, "connectionStrengthLabel"));
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);
             });

@@ -442,12 +442,25 @@ namespace Obrotro.DesktopViewer
             });
         }
 
-        /// <summary>Turns the engine's measurement into the metrics the toolbar and the popup show.</summary>
+        /// <summary>
+        /// Turns the engine's measurement into the metrics the toolbar and the popup show. An
+        /// interrupted connection changes only the toolbar's icon; the popup keeps the last
+        /// measured values, as it shows the four strengths alone.
+        /// </summary>
         internal void UpdateConnectionStrength(ConnectionReport report)
         {
+            var score = (ConnectionStrengthScore)report.Score;
+            toolbar.UpdateIcon(score);
+            string label = score == ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED
+                ? "Interrupted" : new[] { Properties.Resources.ConnectionStrengthStatus_Poor, Properties.Resources.ConnectionStrengthStatus_Fair, Properties.Resources.ConnectionStrengthStatus_Good, Properties.Resources.ConnectionStrengthStatus_Excellent }[report.Score - 1];
+            toolbar.UpdateConnectionDetailsButton(Properties.Resources.ConnectionDetailsButtonTooltip + ": " + label, true);
+            if (score == ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED)
+            {
+                return;
+            }
             metrics = new CCM_CONNECTION_STRENGTH_METRICS
             {
-                score = (ConnectionStrengthScore)report.Score,
+                score = score,
                 contributingMetrics = report.RoundTripMilliseconds.HasValue ? (uint)ConnectionStrengthMetric.CONNECTION_STRENGTH_METRIC_ROUND_TRIP_TIME : 0,
                 roundTripTimeInMilliseconds = (ulong)(report.RoundTripMilliseconds ?? 0),
                 clientVersion = typeof(MainWindow).Assembly.GetName().Version.ToString(),
@@ -456,14 +469,7 @@ namespace Obrotro.DesktopViewer
                 gatewayName = IcaFile.GetValue(IcaFile.GetSectionKeys("ApplicationServers").FirstOrDefault() ?? "", "SSLProxyHost"),
                 transportProtocol = report.Protocol.ToCharArray(),
             };
-            toolbar.UpdateIcon(metrics.score);
-            string label = metrics.score == ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED
-                ? "Interrupted" : new[] { Properties.Resources.ConnectionStrengthStatus_Poor, Properties.Resources.ConnectionStrengthStatus_Fair, Properties.Resources.ConnectionStrengthStatus_Good, Properties.Resources.ConnectionStrengthStatus_Excellent }[report.Score - 1];
-            toolbar.UpdateConnectionDetailsButton(Properties.Resources.ConnectionDetailsButtonTooltip + ": " + label, true);
-            if (metrics.score != ConnectionStrengthScore.CONNECTION_STRENGTH_INDICATOR_SCORE_INTERRUPTED)
-            {
-                detailsDialog?.UpdateConnectionStrengthMetrics(metrics);
-            }
+            detailsDialog?.UpdateConnectionStrengthMetrics(metrics);
         }
 
         /// <summary>
