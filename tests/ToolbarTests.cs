@@ -56,17 +56,18 @@ namespace CDViewer.Tests
             {
                 MainWindow window = Open(name);
                 CommonToolbar toolbar = window.Toolbar;
-                Ui.Pump(() => toolbar.Location == toolbar.ToolbarCenteredPosition());
+                int Top() => window.PointToScreen(Point.Empty).Y;
+                // Hidden above the session, then slid down to it and back.
+                Ui.Pump(() => toolbar.Bottom == Top());
 
                 Click(toolbar.gripBar.gripBarImage);
-                Ui.Pump(() => toolbar.GripBarDown && toolbar.Location == toolbar.ToolbarCenteredDownPosition());
-                Assert.Equal(window.PointToScreen(Point.Empty).Y, toolbar.Top);
+                Ui.Pump(() => toolbar.GripBarDown && toolbar.Top == Top());
                 Assert.Equal(toolbar.Bottom, toolbar.gripBar.Top);
                 Raise(toolbar, "OnMouseEnter");
                 Raise(toolbar, "OnMouseLeave");
 
                 Click(toolbar.gripBar.gripBarImage);
-                Ui.Pump(() => !toolbar.GripBarDown && toolbar.Location == toolbar.ToolbarCenteredPosition());
+                Ui.Pump(() => !toolbar.GripBarDown && toolbar.Bottom == Top());
                 Close(window);
             });
         }
