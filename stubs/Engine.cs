@@ -41,7 +41,6 @@ namespace WFICALib
             this.toWindow = toWindow;
             SessionName = launchValue(application, "Title") ?? application;
             Address = launchValue(application, "Address") ?? "";
-            TransactionId = launchValue(application, "TransactionId") ?? "";
             // A launch that asks for a resolution gets a session of that fixed size.
             int.TryParse(launchValue(application, "DesiredHRES"), out int width);
             int.TryParse(launchValue(application, "DesiredVRES"), out int height);
@@ -62,11 +61,9 @@ namespace WFICALib
 
         public string SessionName { get; }
         public string Address { get; }
-        public string TransactionId { get; }
         public DateTime StartTime { get; }
         public Size SessionSize { get; private set; }
         public bool ResizingEnabled { get; }
-        public bool Focused { get; private set; }
         public bool FullScreen { get; private set; }
         public string LastInput { get; private set; } = "";
 
@@ -90,10 +87,6 @@ namespace WFICALib
                     {
                         Send("ENG2UI_EnableAppProtection", null);
                     }
-                    break;
-                case "UI2ENG_UIWindowActivated":
-                case "UI2ENG_UIWindowDeactivated":
-                    Focused = message == "UI2ENG_UIWindowActivated";
                     break;
                 case "UI2ENG_Maximize":
                     FullScreen = (bool)argument;

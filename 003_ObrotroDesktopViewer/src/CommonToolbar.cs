@@ -757,22 +757,24 @@ namespace Obrotro.DesktopViewer
 
 
         /// <summary>
-        /// Returns null whenever the parent is in the Windowed internal state, and null means the
-        /// toolbar is in windowed mode. The setter follows the same rule and ignores assignments
-        /// made in that state, so it raises no change event then.
+        /// Returns null unless the parent is full screen (Maximized, or minimized from it), and
+        /// null means the toolbar is in windowed mode. The setter follows the same rule and ignores
+        /// assignments made in the other states, so it raises no change event then.
         /// </summary>
         public Screen ToolBarScreen
         {
             get
             {
-                if (this.parentDisplay.InternalWindowState == InternalWindowStates.Windowed)
+                if (this.parentDisplay.InternalWindowState != InternalWindowStates.Maximized &&
+                    this.parentDisplay.InternalWindowState != InternalWindowStates.MinimizedFromMaximized)
                     return null;
 
                 return this._toolBarScreen;
             }
             private set
             {
-                if (this.parentDisplay.InternalWindowState != InternalWindowStates.Windowed)
+                if (this.parentDisplay.InternalWindowState == InternalWindowStates.Maximized ||
+                    this.parentDisplay.InternalWindowState == InternalWindowStates.MinimizedFromMaximized)
                 {
                     this._toolBarScreen = value;
                     OnToolBarScreenChanged();

@@ -466,7 +466,7 @@ namespace Obrotro.DesktopViewer
                 clientVersion = typeof(MainWindow).Assembly.GetName().Version.ToString(),
                 clientIP = report.LocalAddress,
                 remoteHostName = report.RemoteHost,
-                gatewayName = IcaFile.GetValue(IcaFile.GetSectionKeys("ApplicationServers").FirstOrDefault() ?? "", "SSLProxyHost"),
+                gatewayName = IcaFile.GetValue(engine.Application, "SSLProxyHost"),
                 transportProtocol = report.Protocol.ToCharArray(),
             };
             detailsDialog?.UpdateConnectionStrengthMetrics(metrics);

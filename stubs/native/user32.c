@@ -2,9 +2,6 @@
    without a digitizer, and window placement and layering are left to Mono's own window system. */
 #include <stdint.h>
 
-#define SM_CYSIZE 31
-#define SM_DIGITIZER 94
-
 uint32_t GetDpiForWindow(intptr_t hwnd)
 {
     return 96;
@@ -12,7 +9,7 @@ uint32_t GetDpiForWindow(intptr_t hwnd)
 
 int GetSystemMetrics(uint32_t index)
 {
-    return index == SM_CYSIZE ? 18 : 0; /* SM_DIGITIZER and the rest: none here */
+    return 0; /* the one metric asked for, SM_DIGITIZER: no touch input here */
 }
 
 int SetWindowPos(intptr_t hwnd, intptr_t after, int x, int y, int cx, int cy, uint32_t flags)
