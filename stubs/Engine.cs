@@ -32,7 +32,8 @@ namespace WFICALib
         /// <param name="launchFlag">Reads a launch file switch by section and name.</param>
         /// <param name="application">The launch file's section of the session's application.</param>
         /// <param name="toWindow">Takes an ENG2UI message's name and argument.</param>
-        public SessionEngine(ISynchronizeInvoke window, Func<string, string, string> launchValue, Func<string, string, bool> launchFlag, string application, Action<string, object> toWindow)
+        /// <param name="sessionId">The connection manager's id for the session, or 0 for the next free one.</param>
+        public SessionEngine(ISynchronizeInvoke window, Func<string, string, string> launchValue, Func<string, string, bool> launchFlag, string application, Action<string, object> toWindow, uint sessionId = 0)
         {
             this.window = window;
             this.launchValue = launchValue;
@@ -47,7 +48,7 @@ namespace WFICALib
             ResizingEnabled = width <= 0 || height <= 0;
             SessionSize = ResizingEnabled ? new Size(1024, 768) : new Size(width, height);
             StartTime = DateTime.Now;
-            SessionId = (uint)Interlocked.Increment(ref lastSessionId);
+            SessionId = sessionId != 0 ? sessionId : (uint)Interlocked.Increment(ref lastSessionId);
             sessions[SessionId] = this;
         }
 

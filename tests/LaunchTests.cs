@@ -31,9 +31,10 @@ namespace CDViewer.Tests
         {
             string first = Path.Combine(Path.GetTempPath(), "first-" + Guid.NewGuid() + ".ica");
             File.WriteAllText(first, LaunchFile("Desktop1", "First Desktop"));
-            var parameters = CmdLineParams.Parse(new[] { first });
+            var parameters = CmdLineParams.Parse(new[] { first, "/transactionid:CLI-777" });
             var launcher = Ui.Start(() => SessionLauncher.LaunchSession(parameters));
             WaitFor(() => Titles().Contains("First Desktop"));
+            Assert.Equal("CLI-777", Window("First Desktop").TransactionId);
 
             // A second process, given its key on standard input as a launching program does,
             // hands its launch to this server over the pipe.
@@ -46,12 +47,21 @@ namespace CDViewer.Tests
             Assert.Equal(0, second.ExitCode);
             WaitFor(() => Titles().Contains("Stdin Desktop"));
 
+            // A relative path, given from another directory, is that directory's file.
+            string elsewhere = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            File.WriteAllText(Path.Combine(elsewhere, "rel.ica"), LaunchFile("Desktop3", "Relative Desktop"));
+            var third = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" rel.ica") { UseShellExecute = false, WorkingDirectory = elsewhere });
+            Assert.True(third.WaitForExit(30000));
+            WaitFor(() => Titles().Contains("Relative Desktop"));
+
             foreach (MainWindow window in Application.OpenForms.OfType<MainWindow>().ToArray())
             {
                 window.Invoke((Action)window.Close);
             }
             Assert.True(launcher.Wait(30000), "the server kept running after its last window closed");
         }
+
+        private static MainWindow Window(string title) => Application.OpenForms.OfType<MainWindow>().Single(f => f.Text == title);
 
         private static string[] Titles() => Application.OpenForms.OfType<MainWindow>().Select(f => f.Text).ToArray();
 

@@ -10,6 +10,7 @@ using Obrotro.DesktopViewer.Utilities;
 using Obrotro.Diagnostics.Tracing;
 using Obrotro.Utility;
 using WFICALib;
+using IcaParameterNames = Obrotro.CDViewer.IcaParameterNames;
 
 namespace Obrotro.DesktopViewer
 {
@@ -42,6 +43,7 @@ namespace Obrotro.DesktopViewer
         private PrefUI.UsbInsertNotfication insertNotification;
         private CCM_CONNECTION_STRENGTH_METRICS metrics;
         private readonly System.Windows.Forms.Timer metricsTimer = new System.Windows.Forms.Timer { Interval = 5000 };
+        private readonly IDictionary<string, string> launchDetails;
         private readonly Dictionary<MainWindow, ToolbarButton> sessionButtons = new Dictionary<MainWindow, ToolbarButton>();
 
         /// <summary>The key shortcuts the toolbar's Shortcuts menu sends to the session.</summary>
@@ -62,17 +64,20 @@ namespace Obrotro.DesktopViewer
 
         internal event EventHandler<ThumbnailEventArgs> ThumbnailChange;
 
-        internal MainWindow(string icaFileContent)
+        /// <param name="launchDetails">The command line's launch details under IcaParameterNames' keys; a detail given there is used over the launch file's.</param>
+        internal MainWindow(string icaFileContent, IDictionary<string, string> launchDetails = null)
         {
+            this.launchDetails = launchDetails ?? new Dictionary<string, string>();
             IcaFile = new IniFile(icaFileContent);
             string application = IcaFile.GetSectionKeys("ApplicationServers").FirstOrDefault() ?? string.Empty;
             SessionName = IcaFile.GetValue(application, "Title") ?? application;
             Text = SessionName;
-            TransactionId = IcaFile.GetValue(application, "TransactionId");
+            TransactionId = LaunchDetail(IcaParameterNames.TransactionId) ?? IcaFile.GetValue(application, "TransactionId");
+            uint.TryParse(LaunchDetail(IcaParameterNames.CcmSessionId), out uint ccmSessionId);
 
             perDesktopSettings = new PerDesktopSettings(SessionName);
             globalSettings = new GlobalSettings();
-            engine = new SessionEngine(this, IcaFile.GetValue, IcaFile.GetBoolValue, application, OnEngineMessage);
+            engine = new SessionEngine(this, IcaFile.GetValue, IcaFile.GetBoolValue, application, OnEngineMessage, ccmSessionId);
 
             sessionView = new SessionView(this) { Dock = DockStyle.Fill };
             sizingScreen = new SizingScreen { Visible = false };
@@ -95,6 +100,8 @@ namespace Obrotro.DesktopViewer
         }
 
         internal IniFile IcaFile { get; }
+
+        private string LaunchDetail(string name) => launchDetails.TryGetValue(name, out string value) && !string.IsNullOrEmpty(value) ? value : null;
 
         internal string SessionName { get; }
 
@@ -466,7 +473,7 @@ namespace Obrotro.DesktopViewer
                 clientVersion = typeof(MainWindow).Assembly.GetName().Version.ToString(),
                 clientIP = report.LocalAddress,
                 remoteHostName = report.RemoteHost,
-                gatewayName = IcaFile.GetValue(engine.Application, "SSLProxyHost"),
+                gatewayName = LaunchDetail(IcaParameterNames.GatewayUrl) ?? IcaFile.GetValue(engine.Application, "SSLProxyHost"),
                 transportProtocol = report.Protocol.ToCharArray(),
             };
             detailsDialog?.UpdateConnectionStrengthMetrics(metrics);

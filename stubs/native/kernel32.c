@@ -17,7 +17,8 @@ void *MapViewOfFile(intptr_t handle, uint32_t access, uint32_t offsetHigh, uint3
         return NULL;
     if (length == 0) /* 0 maps through to the end */
         length = st.st_size > offset ? (size_t)(st.st_size - offset) : 0;
-    if (length == 0)
+    /* As on Windows, a view larger than what the mapping holds is refused. */
+    if (length == 0 || offset > st.st_size || length > (size_t)(st.st_size - offset))
         return NULL;
     void *base = mmap(NULL, length, PROT_READ, MAP_SHARED, (int)handle, offset);
     if (base == MAP_FAILED)

@@ -87,7 +87,8 @@ namespace Obrotro.CDViewer
                 // path.
                 if (IsIcaFilePath(arg))
                 {
-                    parameters.IcaFilePath = arg;
+                    // Made absolute here, as a running server reads it in its own directory.
+                    parameters.IcaFilePath = Path.GetFullPath(arg);
                     TraceModule.TraceInformation("{0} parameter added: {1}.", nameof(parameters.IcaFilePath), arg);
                 }
                 else if (GetValue(arg, CmdLineParameters.ExtSessionId, ref value))

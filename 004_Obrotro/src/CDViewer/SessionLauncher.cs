@@ -68,7 +68,19 @@ namespace Obrotro.CDViewer
                 return;
             }
 
-            var window = new MainWindow(content);
+            var window = new MainWindow(content, new System.Collections.Generic.Dictionary<string, string>
+            {
+                [IcaParameterNames.IcaFilePath] = parameters.IcaFilePath,
+                [IcaParameterNames.CcmSessionId] = parameters.CcmSessionId,
+                [IcaParameterNames.ClSessionId] = parameters.ClSessionId,
+                [IcaParameterNames.TransactionId] = parameters.TransactionId,
+                [IcaParameterNames.ReconnectHwnd] = parameters.ReconnectHwnd,
+                [IcaParameterNames.CMMainWindowHandle] = parameters.CMMainWindowHandle,
+                [IcaParameterNames.IsBrowserExtensionLaunch] = parameters.IsBrowserExtensionLaunch.ToString(),
+                [IcaParameterNames.ResourceId] = parameters.ResourceId,
+                [IcaParameterNames.StoreUrl] = parameters.StoreUrl,
+                [IcaParameterNames.GatewayUrl] = parameters.GatewayUrl,
+            });
             sessionCount++;
             window.FormClosed += (sender, e) => NpLauncher.TryStopServer(--sessionCount);
             window.Show();
