@@ -109,6 +109,7 @@ namespace CDViewer.Tests
             {
                 MainWindow window = Open();
                 Assert.Equal(bounds, window.Bounds);
+                Ui.Pump(() => window.Engine.SessionSize == window.ClientSize, 5000);
                 CloseAndWait(window);
             });
         }

@@ -40,12 +40,13 @@ namespace CDViewer.Tests
                 Assert.Equal(client.X + span, TagAt(70000));
                 Assert.Equal(toolbar.gripBar.Right, toolbar.Right);
                 // In the middle the bar stays centred.
-                Assert.Equal(client.X + span / 2, TagAt(32768));
+                Assert.Equal(client.X + (span + 1) / 2, TagAt(32768));
                 Assert.Equal(toolbar.ToolbarCenteredPosition().X, toolbar.Left);
 
-                toolbar.gripBar.Left = client.X + span / 4;
+                // A saved tag comes back to the same pixel.
+                toolbar.gripBar.Left = client.X + span / 3;
                 typeof(CommonToolbar).GetMethod("gripBar_MoveFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolbar, new object[] { null, EventArgs.Empty });
-                Assert.Equal(span / 4 * 65536 / span, window.perDesktopSettings.MiniToolbarOffset);
+                Assert.Equal(client.X + span / 3, TagAt(window.perDesktopSettings.MiniToolbarOffset.Value));
                 Assert.Equal(Screen.PrimaryScreen, toolbar.ScreenFromTopLeftPoint(new Point(-9000, -9000)));
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);

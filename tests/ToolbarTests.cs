@@ -73,6 +73,35 @@ namespace CDViewer.Tests
         }
 
         [Fact]
+        public void TheFirstTagClickAfterLeavingFullScreenSlidesTheBarDown()
+        {
+            Ui.Run(() =>
+            {
+                MainWindow window = Open(name);
+                CommonToolbar toolbar = window.Toolbar;
+                int Top() => window.PointToScreen(Point.Empty).Y;
+                void SlideEnds()
+                {
+                    DateTime end = DateTime.Now.AddSeconds(0.5);
+                    Ui.Pump(() => DateTime.Now > end);
+                }
+                Button(window, "Full-screen").OnButtonClick();
+                SlideEnds();
+                Click(toolbar.gripBar.gripBarImage);
+                Ui.Pump(() => toolbar.GripBarDown && toolbar.Top == window.Top);
+
+                // The pointer, left where the Window button was, lies over the sliding bar.
+                Button(window, "Window").OnButtonClick();
+                Raise(toolbar, "OnMouseEnter");
+                SlideEnds();
+                Assert.Equal(Top(), toolbar.Bottom);
+                Click(toolbar.gripBar.gripBarImage);
+                Ui.Pump(() => toolbar.GripBarDown && toolbar.Top == Top());
+                Close(window);
+            });
+        }
+
+        [Fact]
         public void ACustomerOptionSwitchedOffHidesItsButton()
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ApplicationKey + "\\Toolbar"))

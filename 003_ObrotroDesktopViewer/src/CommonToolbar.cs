@@ -1334,8 +1334,9 @@ namespace Obrotro.DesktopViewer
             var availableWidth = screen.Width - this.gripBar.Width;
             // The multiplication happens before the division so integer division does not round
             // the fraction to zero. At most this is 65536 times the width, which stays within int
-            // range for any real screen width.
-            var localOffset = offset * availableWidth / TAG_OFFSET_SCALE_POINTS;
+            // range for any real screen width. Rounded to the nearest pixel, so that a position
+            // saved by GetTagOffset comes back to the same pixel.
+            var localOffset = (offset * availableWidth + TAG_OFFSET_SCALE_POINTS / 2) / TAG_OFFSET_SCALE_POINTS;
 
             return screen.X + localOffset;
         }
@@ -1551,13 +1552,15 @@ namespace Obrotro.DesktopViewer
         }
 
         /// <summary>
-        /// Hovering cancels the pending auto-hide and slides the bar down if it is up.
+        /// Hovering cancels the pending auto-hide and slides the bar down if it is up. A hover
+        /// while a slide runs, such as the pointer left over the bar by its Window button, leaves
+        /// the tag as it is, since the slide could not follow it.
         /// </summary>
         private void giantToolbar_MouseEnter(object sender, EventArgs e)
         {
             this.toolbarHideTimer.Stop();
 
-            if (GripBarDown == false)
+            if (GripBarDown == false && !this.animating)
             {
                 GripBarDown = true;
                 AnimateGiantBar(true);

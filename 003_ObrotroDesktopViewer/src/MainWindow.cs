@@ -357,6 +357,8 @@ namespace Obrotro.DesktopViewer
                     break;
                 case WindowMessageType.ENG2UI_SessionShown:
                     SessionShown = true;
+                    // The window may have taken its saved bounds before it had a handle.
+                    OnResize(EventArgs.Empty);
                     sessionView.Invalidate();
                     toolbar.ShowToolbar(false);
                     StartConnectionStrength();
@@ -405,6 +407,7 @@ namespace Obrotro.DesktopViewer
             toolbar.ConnectionDetailsButtonClick += (sender, e) => ShowConnectionDetails(e);
             toolbar.PreferencesButtonClick += (sender, e) => ShowPreferences();
             toolbar.UsbButtonClick += (sender, e) => ShowDeviceMenu((Control)sender);
+            toolbar.LocalVirtualKeyboardButtonClick += (sender, e) => System.Diagnostics.Process.Start("osk.exe");
             foreach (string keys in Shortcuts)
             {
                 toolbar.ShortcutsMenu.Items.Add(keys, null, (sender, e) => SendKeys(keys));
