@@ -1,8 +1,8 @@
 // Stand-in for the remote-session engine (WFICALib). No remote session runs here: the engine
-// takes the launch file's values, draws a plain desktop picture naming the session, exchanges the
-// window messages a session would (by the names of Obrotro.Utility.WindowMessageType), takes the
-// keys sent to the session, and measures its connection by timing TCP connects to the launch
-// file's address.
+// takes the launch file's values, draws a plain desktop picture naming the session, split into
+// the monitors the window hands it, exchanges the window messages a session would (by the names
+// of Obrotro.Utility.WindowMessageType), takes the keys sent to the session, and measures its
+// connection by timing TCP connects to the launch file's address.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -67,6 +67,18 @@ namespace WFICALib
         public bool ResizingEnabled { get; }
         public bool FullScreen { get; private set; }
         public string LastInput { get; private set; } = "";
+
+        /// <summary>The monitors the session splits the window into, as fractions of it, with their DPI.</summary>
+        public (RectangleF Bounds, float Dpi)[] Monitors { get; private set; } = { (new RectangleF(0, 0, 1, 1), 96f) };
+
+        public int PrimaryMonitor { get; private set; }
+
+        public void SetMonitorLayout((RectangleF Bounds, float Dpi)[] monitors, int primary)
+        {
+            Monitors = monitors;
+            PrimaryMonitor = primary;
+            TraceModule.TraceInformation("Engine: the session takes {0} monitor(s), primary {1}", monitors.Length, primary);
+        }
 
         /// <summary>Takes a UI2ENG message by its name, as a session would.</summary>
         public void Receive(string message, object argument)
@@ -140,6 +152,19 @@ namespace WFICALib
             graphics.DrawString(SessionName, title, Brushes.White, upper, centre);
             string text = $"{Address}  {SessionSize.Width}x{SessionSize.Height}{(LastInput.Length > 0 ? "\nLast keys: " + LastInput : "")}";
             graphics.DrawString(text, detail, Brushes.LightGray, lower, centre);
+            if (Monitors.Length < 2)
+            {
+                return;
+            }
+            // Each monitor's outline and DPI, the primary one marked.
+            for (int i = 0; i < Monitors.Length; i++)
+            {
+                RectangleF m = Monitors[i].Bounds;
+                var r = new RectangleF(bounds.X + m.X * bounds.Width, bounds.Y + m.Y * bounds.Height, m.Width * bounds.Width, m.Height * bounds.Height);
+                using var outline = new Pen(Color.White, i == PrimaryMonitor ? 3 : 1);
+                graphics.DrawRectangle(outline, r.X + 1, r.Y + 1, r.Width - 3, r.Height - 3);
+                graphics.DrawString($"Monitor {i + 1}{(i == PrimaryMonitor ? " (primary)" : "")}  {Monitors[i].Dpi} DPI", detail, Brushes.White, r.X + 6, r.Y + 6);
+            }
         }
 
         /// <summary>

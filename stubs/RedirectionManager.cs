@@ -38,7 +38,10 @@ namespace Obrotro.RedirectionManager
         public bool Attach { get; set; }
     }
 
-    /// <summary>Hands out one set of managers per session.</summary>
+    /// <summary>
+    /// Hands out one set of managers per session; no USB manager while this machine describes no
+    /// USB devices.
+    /// </summary>
     public sealed class Controller
     {
         private readonly Dictionary<(uint, ManagerCategory), object> managers = new Dictionary<(uint, ManagerCategory), object>();
@@ -56,6 +59,10 @@ namespace Obrotro.RedirectionManager
         {
             if (!managers.TryGetValue((sessionId, category), out object manager))
             {
+                if (category == ManagerCategory.USB && !UsbManager.DevicesDescribed)
+                {
+                    return null;
+                }
                 manager = category == ManagerCategory.USB ? new UsbManager(Parent)
                     : category == ManagerCategory.WEBCAM ? new WCManager() : (object)new InputManager();
                 managers.Add((sessionId, category), manager);
@@ -94,12 +101,15 @@ namespace Obrotro.RedirectionManager
             }
         }
 
+        internal static bool DevicesDescribed => DeviceListFile != null && File.Exists(DeviceListFile);
+
         /// <summary>Active when this machine describes its USB devices.</summary>
-        public bool IsActive() => DeviceListFile != null && File.Exists(DeviceListFile);
+        public bool IsActive() => DevicesDescribed;
 
         public UsbDevice[] ListDevices()
         {
-            lock (devices)
+            // The one lock of the list and of what has been announced, which Refresh changes.
+            lock (announced)
             {
                 Refresh();
                 return devices.Values.ToArray();
@@ -158,15 +168,11 @@ namespace Obrotro.RedirectionManager
             return true;
         }
 
-        /// <summary>Reads the device list.</summary>
+        /// <summary>Reads the device list; a missing file lists none.</summary>
         private void Refresh()
         {
-            if (!IsActive())
-            {
-                return;
-            }
             var present = new HashSet<string>();
-            foreach (string line in File.ReadAllLines(DeviceListFile))
+            foreach (string line in IsActive() ? File.ReadAllLines(DeviceListFile) : new string[0])
             {
                 string[] fields = line.Split(';');
                 string id = fields[0].Trim();
@@ -195,9 +201,12 @@ namespace Obrotro.RedirectionManager
                 };
                 devices.Add(id, device);
             }
+            // A removed device is forgotten, so that it is announced again when it comes back.
             foreach (string gone in devices.Keys.Where(id => !present.Contains(id)).ToList())
             {
                 devices.Remove(gone);
+                announced.Remove(gone);
+                signalled.Remove(gone);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace CDViewer.Tests
 
         public PreferencesTests()
         {
-            File.WriteAllLines(devices, new[] { "11;Flash Drive;Storage;", "12;Card Reader;Security;deny" });
+            File.WriteAllLines(devices, new[] { "11;Flash Drive;Storage;optivc", "12;Card Reader;Security;deny" });
             using RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Obrotro\RedirectionManager");
             key.SetValue("DeviceListFile", devices);
             Registry.CurrentUser.CreateSubKey(ApplicationKey).Close();
@@ -99,6 +99,9 @@ namespace CDViewer.Tests
                     CheckBox flash = Descendants(dialog).OfType<CheckBox>().First(c => c.Text == "Flash Drive");
                     Assert.False(Descendants(dialog).OfType<CheckBox>().First(c => c.Text == "Card Reader").Enabled);
                     flash.Checked = true;
+                    Assert.Equal(new[] { "Flash Drive", "This session", "Connected", "Optimized" }, flash.Parent.Controls.Cast<Control>().Select(c => c.Text));
+                    Assert.Equal(new[] { "Card Reader", "This computer", "NotConnected", "Generic" },
+                        Descendants(dialog).OfType<CheckBox>().First(c => c.Text == "Card Reader").Parent.Controls.Cast<Control>().Select(c => c.Text));
                     Assert.Equal(Obrotro.RedirectionManager.UsbDeviceConnectionStatus.Connected,
                         ((Obrotro.RedirectionManager.UsbManager)window.Redirection.GetManager(window.Engine.SessionId, Obrotro.RedirectionManager.ManagerCategory.USB)).ListDevices().First().ConnectionStatus);
 
@@ -125,6 +128,7 @@ namespace CDViewer.Tests
                 CcmSdk.GetSecuritySettings(window.Engine.SessionId, CCMSecurityOption.AudioAccess, out int audio);
                 Assert.Equal(3, audio & 3);
                 Assert.Equal(DisplayMode.Fit, new DesktopSettings(window.Engine.SessionId).DisplayMode);
+                Assert.Equal(2, window.Engine.Monitors.Length);
                 using (RegistryKey application = Registry.CurrentUser.OpenSubKey(ApplicationKey))
                 {
                     Assert.StartsWith("{2,0,", (string)application.GetValue("MonitorTable"));
@@ -143,6 +147,12 @@ namespace CDViewer.Tests
                     Find<Button>(dialog, "button_Cancel").PerformClick();
                 });
                 Assert.Equal(DisplayMode.Fit, new DesktopSettings(window.Engine.SessionId).DisplayMode);
+                window.Close();
+                Ui.Pump(() => window.IsDisposed);
+
+                // The session takes the saved layout from its start.
+                window = ToolbarTests.Open(name);
+                Assert.Equal(2, window.Engine.Monitors.Length);
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);
             });

@@ -92,6 +92,14 @@ namespace CDViewer.Tests
                 UsbInsertDialog dialog = Application.OpenForms.OfType<UsbInsertDialog>().Single();
                 dialog.Invoke((Action)(() => dialog.AcceptButton.PerformClick()));
                 Ui.Pump(() => window.Usb.ListDevices().Single(d => d.DeviceId == "8").ConnectionStatus == UsbDeviceConnectionStatus.Connected);
+
+                // Unplugged, it leaves the list; plugged in again, it is announced again.
+                File.WriteAllText(notifications, "");
+                File.WriteAllLines(devices, File.ReadAllLines(devices).Where(line => !line.StartsWith("6;")));
+                Ui.Pump(() => window.Usb.ListDevices().All(d => d.DeviceId != "6"));
+                File.AppendAllLines(devices, new[] { "6;Headset;Audio;" });
+                Answer(notifications, "dismiss");
+                Assert.Equal(new[] { "6" }, window.InsertNotification.DeviceIDsDuringNotification());
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);
             });

@@ -18,9 +18,9 @@ internal class MicWebcamPage : PreferencesPage
     private readonly bool _HasManagers;
     private readonly AccessSettings _SecuritySettings = new AccessSettings();
     private readonly FlowLayoutPanel _Container = new() { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, Padding = new Padding(16) };
-    private readonly RadioButton _Use = new() { AutoSize = true, Text = "Use my microphone and webcam" };
-    private readonly RadioButton _DontUse = new() { AutoSize = true, Text = "Don't use my microphone and webcam" };
-    private readonly RadioButton _Ask = new() { AutoSize = true, Text = "Ask me each time" };
+    private readonly CtxRadioButton _Use = new() { AutoSize = true, Text = "Use my microphone and webcam" };
+    private readonly CtxRadioButton _DontUse = new() { AutoSize = true, Text = "Don't use my microphone and webcam" };
+    private readonly CtxRadioButton _Ask = new() { AutoSize = true, Text = "Ask me each time" };
     private bool _NeedsSaving;
 
     public MicWebcamPage(uint ccmSessionId, string sessionName, UsbManager usbManager, InputManager inputManager, WCManager webcamManager)
@@ -29,7 +29,7 @@ internal class MicWebcamPage : PreferencesPage
         _HasManagers = inputManager != null || webcamManager != null;
         Size = new Size(784, 460);
         _Container.Controls.Add(new Label { AutoSize = true, Text = "When the session wants to use the microphone and webcam of this computer:" });
-        foreach (RadioButton button in new[] { _Use, _DontUse, _Ask })
+        foreach (CtxRadioButton button in new[] { _Use, _DontUse, _Ask })
         {
             button.CheckedChanged += ButtonSelected;
             _Container.Controls.Add(button);
@@ -56,6 +56,19 @@ internal class MicWebcamPage : PreferencesPage
             _SecuritySettings.Remember = _SecuritySettings.AllowPerisit;
             CcmSdk.SetSecuritySettings(_CcmSessionId, CCMSecurityOption.AudioAccess, _SecuritySettings.GetAbsoluteValue());
             _NeedsSaving = false;
+        }
+    }
+
+    /// <summary>Scales the radios as FileAccessPage scales its own, from the same design size.</summary>
+    internal override void PerformCustomScale()
+    {
+        float fontScale = CustomScale / InitialCustomScale;
+        Size = new Size((int)Math.Floor(784.0f * CustomScale), (int)Math.Floor(460.0f * CustomScale));
+        foreach (CtxRadioButton button in new[] { _Use, _DontUse, _Ask })
+        {
+            button.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            button.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
+            button.PerformCustomScale(CustomScale);
         }
     }
 

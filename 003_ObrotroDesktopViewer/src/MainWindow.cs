@@ -353,6 +353,7 @@ namespace Obrotro.DesktopViewer
             switch (message)
             {
                 case WindowMessageType.ENG2UI_Started:
+                    SendMonitorLayout();
                     engine.Receive("UI2ENG_Started", null);
                     break;
                 case WindowMessageType.ENG2UI_SessionShown:
@@ -514,7 +515,7 @@ namespace Obrotro.DesktopViewer
 
         /// <summary>
         /// Opens the preferences for this session, centred on the window and owned by it; the
-        /// display mode chosen there is the session's from then on.
+        /// display mode and monitor layout chosen there are the session's from then on.
         /// </summary>
         internal void ShowPreferences()
         {
@@ -524,8 +525,16 @@ namespace Obrotro.DesktopViewer
                 dialog.CtxShowDialog(Handle, bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
             }
             perDesktopSettings.displayMode = new Obrotro.Settings.Library.DesktopSettings(engine.SessionId).DisplayMode;
+            SendMonitorLayout();
             sessionView.Invalidate();
             OnResize(EventArgs.Empty);
+        }
+
+        /// <summary>Hands the session the monitors that the session's settings split the window into.</summary>
+        private void SendMonitorLayout()
+        {
+            ArtificialMonitorLayout layout = perDesktopSettings.ArtificialMonitorLayout;
+            engine.SetMonitorLayout(layout.ArtificialMonitors.Select(m => (m.LayoutRect, m.DPI)).ToArray(), layout.PrimaryMonitor);
         }
 
         internal Obrotro.RedirectionManager.UsbManager Usb =>
@@ -534,7 +543,7 @@ namespace Obrotro.DesktopViewer
         /// <summary>With an active USB manager, shows the USB button and offers inserted devices.</summary>
         private void StartUsb()
         {
-            if (insertNotification != null || !Usb.IsActive())
+            if (insertNotification != null || Usb?.IsActive() != true)
             {
                 return;
             }

@@ -73,6 +73,26 @@ namespace Obrotro.DesktopViewer.PrefUI.Properties {
                 return ResourceManager.GetString("UsbInsertNotificationMessage", resourceCulture);
             }
         }
+        internal static string DevicesConnectedToSession {
+            get {
+                return ResourceManager.GetString("DevicesConnectedToSession", resourceCulture);
+            }
+        }
+        internal static string DevicesConnectedToThisComputer {
+            get {
+                return ResourceManager.GetString("DevicesConnectedToThisComputer", resourceCulture);
+            }
+        }
+        internal static string DevicesChannelGeneric {
+            get {
+                return ResourceManager.GetString("DevicesChannelGeneric", resourceCulture);
+            }
+        }
+        internal static string DevicesChannelOptimized {
+            get {
+                return ResourceManager.GetString("DevicesChannelOptimized", resourceCulture);
+            }
+        }
         internal static string UsbNoDevices {
             get {
                 return ResourceManager.GetString("UsbNoDevices", resourceCulture);
