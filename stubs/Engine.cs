@@ -65,7 +65,6 @@ namespace WFICALib
         public DateTime StartTime { get; }
         public Size SessionSize { get; private set; }
         public bool ResizingEnabled { get; }
-        public bool FullScreen { get; private set; }
         public string LastInput { get; private set; } = "";
 
         /// <summary>The monitors the session splits the window into, as fractions of it, with their DPI.</summary>
@@ -102,8 +101,7 @@ namespace WFICALib
                     }
                     break;
                 case "UI2ENG_Maximize":
-                    FullScreen = (bool)argument;
-                    Send("ENG2UI_TopMostChanged", FullScreen);
+                    Send("ENG2UI_TopMostChanged", argument);
                     break;
                 case "UI2ENG_CloseDisconnect":
                 case "UI2ENG_CloseLogout":

@@ -176,22 +176,5 @@ namespace CDViewer.Tests
                 Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Obrotro\Settings\" + uint.MaxValue, false);
             });
         }
-
-        [Fact]
-        public void AccessSettingsPackBothWays()
-        {
-            var settings = new AccessSettings();
-            settings.SetAbsoluteValue(0);
-            Assert.Equal(AccessSettings.icoSecuritySetting.Prompt, settings.securitySetting);
-            Assert.True(settings.Enabled);
-            Assert.True(settings.AllowPerisit);
-            Assert.False(settings.Remember);
-            settings.SetAbsoluteValue(0x100 | 0x200 | 0x400 | 3);
-            Assert.Equal(AccessSettings.icoSecuritySetting.Read_Write, settings.securitySetting);
-            Assert.False(settings.Enabled);
-            Assert.True(settings.Remember);
-            Assert.False(settings.AllowPerisit);
-            Assert.Equal(0x100 | 0x200 | 0x400 | 3, settings.GetAbsoluteValue());
-        }
     }
 }

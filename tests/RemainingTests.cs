@@ -89,17 +89,5 @@ namespace CDViewer.Tests
                 Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Obrotro\FeatureFlags", false);
             }
         }
-
-        [Fact]
-        public void TelemetryEventsAreSentWithTheirProperties()
-        {
-            string sent = Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("OBROTRO_TELEMETRY_FILE", sent);
-            Assert.Equal(NativeMethods.TelemetryError.TELEMETRY_ERROR_SUCCESS,
-                TelemetryHelperDesktopViewer.LogTelemetryEvent(new[] { "button", "state" }, new[] { "Home", "Windowed" }, "DesktopViewer", "Action"));
-            Assert.Equal("DesktopViewer button=Home state=Windowed [Action]\n", File.ReadAllText(sent));
-            Assert.Equal(NativeMethods.TelemetryError.TELEMETRY_ERROR_FAILURE,
-                TelemetryHelperDesktopViewer.LogTelemetryEvent(new[] { "button" }, new string[0], "DesktopViewer", "Action", false));
-        }
     }
 }

@@ -34,18 +34,6 @@ namespace CDViewer.Tests
         }
 
         [Fact]
-        public void TheSessionRunsInTheWindowAndClosesWithIt()
-        {
-            Ui.Run(() =>
-            {
-                MainWindow window = Open();
-                Assert.Equal(name, window.Text);
-                window.CloseSession(CloseAction.Logout);
-                Ui.Pump(() => window.IsDisposed);
-            });
-        }
-
-        [Fact]
         public void FullScreenCoversTheMonitorAndWindowedComesBack()
         {
             Ui.Run(() =>

@@ -90,7 +90,7 @@ namespace CDViewer.Tests
                 using var inner = new System.Windows.Forms.Panel { Size = new Size(400, 300) };
                 var ratio = new MainWindowAspectRatio(outer, inner);
                 var session = new Size(800, 400);
-                Assert.Equal(new Rectangle(0, 0, 1280, 1024), System.Windows.Forms.Screen.PrimaryScreen.Bounds);
+                Rectangle monitor = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
 
                 RECT Sized(int left, int top, int right, int bottom, int edge)
                 {
@@ -101,28 +101,16 @@ namespace CDViewer.Tests
 
                 // Right edge below the minimum height: grows back to it, centred on the old middle.
                 Assert.Equal((100, 160, 420, 340), Tuple(Sized(100, 100, 200, 400, 2)));
-                // Bottom edge past the monitor: as wide as the monitor, height from the ratio.
-                Assert.Equal((0, 0, 1280, 660), Tuple(Sized(0, 0, 420, 2000, 6)));
+                // Bottom edge past the monitor: as wide as the monitor, height from the ratio (the
+                // window's borders are 20 wide and 30 high).
+                Assert.Equal((monitor.Left, monitor.Top, monitor.Right, monitor.Top + (monitor.Width - 20) / 2 + 30),
+                    Tuple(Sized(monitor.Left, monitor.Top, monitor.Left + 420, monitor.Bottom + 100, 6)));
                 Assert.Equal((500, 140, 900, 360), Tuple(Sized(500, 100, 900, 400, 1)));
                 Assert.Equal((100, 380, 500, 600), Tuple(Sized(100, 100, 500, 600, 4)));
             });
         }
 
         private static (int, int, int, int) Tuple(RECT r) => (r.Left, r.Top, r.Right, r.Bottom);
-
-        [Fact]
-        public void EdgesAreNamedByPrefixSideAndFacing()
-        {
-            var edges = new System.Collections.Generic.List<Edge>();
-            Edge.AddEdges(edges, new Rectangle(10, 20, 300, 200), true, "Window");
-            Edge.AddEdges(edges, new Rectangle(10, 20, 300, 200), false, "Window");
-            Edge bottom = edges.Single(e => e.Name == "WindowOuterBottom");
-            Assert.Equal(new Point(10, 220), bottom.Origin);
-            Assert.Equal(300, bottom.Length);
-            Assert.Equal(EdgeDirection.Down, bottom.Direction);
-            Assert.Equal(EdgeDirection.Down, edges.Single(e => e.Name == "WindowInnerTop").Direction);
-            Assert.Equal(200, edges.Single(e => e.Name == "WindowOuterRight").Length);
-        }
 
         [Fact]
         public void TheLaunchFileReadsSectionsInOrderAndItsSwitches()

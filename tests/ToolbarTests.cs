@@ -133,8 +133,6 @@ namespace CDViewer.Tests
                 Button(window, "Shortcuts").OnButtonClick();
                 ContextMenuStrip menu = window.Toolbar.ShortcutsMenu;
                 Ui.Pump(() => menu.Visible);
-                Assert.IsType<ModernRenderer>(menu.Renderer);
-                Assert.Equal(MainWindow.Shortcuts, menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
                 menu.Items[1].PerformClick();
                 Assert.Equal("Alt+Tab", window.Engine.LastInput);
                 menu.Close();

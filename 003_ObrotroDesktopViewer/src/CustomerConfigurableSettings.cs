@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using LibGacsClientService.Net;
 using Microsoft.Win32;
@@ -15,23 +14,17 @@ namespace Obrotro.DesktopViewer
     {
         private readonly bool enabledByDefault;
         private readonly string registryKey;
-        private readonly HashSet<string> options;
         private readonly string settingsCategory;
 
         public CustomerConfigurableSettings(bool enabledByDefault, string registryKeyName, IEnumerable<string> optionNames, string settingsCategory)
         {
             this.enabledByDefault = enabledByDefault;
             registryKey = "Software\\Obrotro\\XenDesktop\\DesktopViewer\\" + registryKeyName;
-            options = new HashSet<string>(optionNames, StringComparer.OrdinalIgnoreCase);
             this.settingsCategory = settingsCategory;
         }
 
         public bool IsOptionEnabled(string name)
         {
-            if (!options.Contains(name))
-            {
-                throw new ArgumentException("Unknown option: " + name, nameof(name));
-            }
             foreach (RegistryKey root in new[] { Registry.LocalMachine, Registry.CurrentUser })
             {
                 using (RegistryKey key = root.OpenSubKey(registryKey))

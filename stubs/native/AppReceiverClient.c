@@ -13,8 +13,6 @@ typedef void (*clicked_fn)(intptr_t hwnd, int clicked);
 
 struct bubble { intptr_t hwnd; clicked_fn onclick; char answer[4096]; };
 
-static intptr_t registered;
-
 static void to_utf8(const uint16_t *in, char *out, size_t size)
 {
     size_t n = 0;
@@ -27,11 +25,10 @@ int IsAppReceiverInstalled(void) { return 1; }
 
 int RegisterAppMonitor(intptr_t hwnd, intptr_t reserved1, intptr_t reserved2, const uint16_t *app)
 {
-    registered = hwnd;
     return hwnd != 0;
 }
 
-void UnRegisterAppMonitor(void) { registered = 0; }
+void UnRegisterAppMonitor(void) { }
 
 static void *wait_for_answer(void *arg)
 {
