@@ -68,17 +68,11 @@ namespace Obrotro.CDViewer
                 return;
             }
 
+            // The launch details that the window uses, under the keys it reads them by.
             var window = new MainWindow(content, new System.Collections.Generic.Dictionary<string, string>
             {
-                [IcaParameterNames.IcaFilePath] = parameters.IcaFilePath,
                 [IcaParameterNames.CcmSessionId] = parameters.CcmSessionId,
-                [IcaParameterNames.ClSessionId] = parameters.ClSessionId,
                 [IcaParameterNames.TransactionId] = parameters.TransactionId,
-                [IcaParameterNames.ReconnectHwnd] = parameters.ReconnectHwnd,
-                [IcaParameterNames.CMMainWindowHandle] = parameters.CMMainWindowHandle,
-                [IcaParameterNames.IsBrowserExtensionLaunch] = parameters.IsBrowserExtensionLaunch.ToString(),
-                [IcaParameterNames.ResourceId] = parameters.ResourceId,
-                [IcaParameterNames.StoreUrl] = parameters.StoreUrl,
                 [IcaParameterNames.GatewayUrl] = parameters.GatewayUrl,
             });
             sessionCount++;
