@@ -159,6 +159,50 @@ namespace CDViewer.Tests
         }
 
         [Fact]
+        public void EachDpiAndThePrimaryStayWithTheirMonitorThroughSplits()
+        {
+            Ui.Run(() =>
+            {
+                using var view = new DrawableArtificialMonitorLayoutView { Size = new System.Drawing.Size(300, 300) };
+                view.LoadDPIDialogs();
+                Mouse(view, "OnMouseMove", MouseButtons.None, 150, 150);
+                Mouse(view, "OnMouseDown", MouseButtons.Left, 150, 150);
+                DpiSettingsDialog[] dialogs = view.Controls.OfType<DpiSettingsDialog>().ToArray();
+                ArtificialMonitor Monitor(float top) => view.ArtificialMonitors.Single(m => m.LayoutRect.Top == top);
+                Assert.Equal(Monitor(0.5f).DPI, dialogs[1].DPI);
+
+                // The upper monitor's dialog, reached after the pointer was over the lower one.
+                Mouse(view, "OnMouseMove", MouseButtons.None, 150, 250);
+                ((ComboBox)dialogs[0].Controls.Find("comboBox1", true).Single()).SelectedItem = "150";
+                Assert.Equal(150, Monitor(0).DPI);
+                Assert.NotEqual(150, Monitor(0.5f).DPI);
+
+                // The lower monitor made primary, then the upper one split.
+                Mouse(view, "OnMouseDown", MouseButtons.Right, 150, 250);
+                Mouse(view, "OnMouseMove", MouseButtons.None, 150, 75);
+                Mouse(view, "OnMouseDown", MouseButtons.Left, 150, 75);
+                Assert.Equal(3, view.ArtificialMonitors.Length);
+                Assert.Equal(0.5f, view.ArtificialMonitors[view.PrimaryMonitor].LayoutRect.Top);
+            });
+        }
+
+        [Fact]
+        public void SettingsThatFailToLoadLeaveTheDialogWithoutTabs()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(ApplicationKey + "\\" + name))
+            {
+                key.SetValue("DisplaySetting", "UNKNOWN");
+            }
+            Ui.Run(() =>
+            {
+                using var dialog = new PreferencesDialog(0, name, null);
+                dialog.Show();
+                Assert.DoesNotContain(Find<FlowLayoutPanel>(dialog, "flowLayoutPanel_TabButtons").Controls.Cast<Control>(), b => b.Visible);
+                dialog.Close();
+            });
+        }
+
+        [Fact]
         public void SplitsSnapToTheNearestPointAndTheDisplayPageFallsBackToBestResolution()
         {
             var snapper = new SplitSnapper(new[] { 0f, 0.5f, 1f });

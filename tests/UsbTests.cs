@@ -53,12 +53,14 @@ namespace CDViewer.Tests
                 ToolbarButton usb = ToolbarTests.Button(window, "Devices");
                 Assert.True(usb.Visible);
                 DeviceMenu menu = window.ShowDeviceMenu(usb);
-                Assert.Equal(new[] { "Scanner", "Storage", "Cameras", "Security", "Manage devices..." },
+                Assert.Equal(new[] { "Scanner", "Storage", "Cameras", "Manage devices..." },
                     menu.Items.Cast<ToolStripItem>().Where(i => i.Text != "").Select(i => i.Text));
                 var cameras = (ToolStripMenuItem)menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Cameras");
                 Assert.Equal(new[] { "Printer", "Camera" }, cameras.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
                 Assert.False(cameras.DropDownItems[1].Enabled);
 
+                // Built again, the menu still handles a click once.
+                menu.Initialize(window.Engine.SessionId, window.Usb);
                 Click(menu, menu.Items[0]);
                 UsbDevice scanner = window.Usb.ListDevices().Single(d => d.DisplayName == "Scanner");
                 Assert.Equal(UsbDeviceConnectionStatus.Connected, scanner.ConnectionStatus);
@@ -90,8 +92,21 @@ namespace CDViewer.Tests
                 Answer(notifications, "click");
                 Ui.Pump(() => Application.OpenForms.OfType<UsbInsertDialog>().Any(d => d.Visible));
                 UsbInsertDialog dialog = Application.OpenForms.OfType<UsbInsertDialog>().Single();
-                dialog.Invoke((Action)(() => dialog.AcceptButton.PerformClick()));
+                // A device inserted while the dialog is open is kept for the next notification.
+                var inserted = new ManualResetEventSlim();
+                window.Usb.DevicesInserted += (sender, e) => inserted.Set();
+                File.WriteAllText(notifications, "");
+                File.AppendAllLines(devices, new[] { "9;Webcam;Cameras;" });
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    inserted.Wait(10000);
+                    Thread.Sleep(500);
+                    dialog.Invoke((Action)(() => dialog.AcceptButton.PerformClick()));
+                });
                 Ui.Pump(() => window.Usb.ListDevices().Single(d => d.DeviceId == "8").ConnectionStatus == UsbDeviceConnectionStatus.Connected);
+                Ui.Pump(() => window.InsertNotification.DeviceIDsDuringNotification()?.SequenceEqual(new[] { "9" }) == true);
+                Answer(notifications, "dismiss");
+                Ui.Pump(() => window.InsertNotification.DeviceIDsDuringNotification() == null);
 
                 // Unplugged, it leaves the list; plugged in again, it is announced again.
                 File.WriteAllText(notifications, "");
@@ -102,6 +117,13 @@ namespace CDViewer.Tests
                 Assert.Equal(new[] { "6" }, window.InsertNotification.DeviceIDsDuringNotification());
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);
+                Assert.True(window.InsertNotification.IsDisposed);
+
+                // Disposed as a component, a notification is counted off too.
+                var count = typeof(UsbInsertNotfication).GetField("_instanceCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                object open = count.GetValue(null);
+                ((System.ComponentModel.Component)new UsbInsertNotfication()).Dispose();
+                Assert.Equal(open, count.GetValue(null));
             });
         }
 

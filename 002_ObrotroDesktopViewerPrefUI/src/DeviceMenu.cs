@@ -81,8 +81,11 @@ namespace Obrotro.DesktopViewer.PrefUI
             TraceModuleInstance.TraceInformation("Initializing devices for session = {0}", id);
 
             // This creates the auto-close timer, so it must run before autoCloseTimer.Start at the
-            // end of this method.
-            this.InitializeComponent();
+            // end of this method. A menu initialized again keeps its timer and handlers.
+            if (this.components == null)
+            {
+                this.InitializeComponent();
+            }
 
             _usbManager = usbMgr;
             _sessionID = id;
@@ -254,9 +257,17 @@ namespace Obrotro.DesktopViewer.PrefUI
                 {
                     var categoryNode = new ToolStripMenuItem { AutoSize = true, Text = category };
                     var nodes = categories[category].ToArray();
+                    // A category whose devices were all skipped gets no header.
+                    if (nodes.Length == 0)
+                    {
+                        continue;
+                    }
                     // Clicks inside a category submenu arrive here, not at the menu's own
                     // ItemClicked, which only sees top-level items.
                     categoryNode.DropDownItemClicked += new ToolStripItemClickedEventHandler(DeviceMenu_DropDownItemClicked);
+                    // The pointer inside a submenu keeps the whole menu open, as over the menu itself.
+                    categoryNode.DropDown.MouseEnter += new System.EventHandler(DeviceMenu_MouseEnter);
+                    categoryNode.DropDown.MouseLeave += new System.EventHandler(DeviceMenu_MouseLeave);
                     categoryNode.DropDownItems.AddRange(nodes);    
                     Items.Add(categoryNode);
                 }
@@ -264,7 +275,7 @@ namespace Obrotro.DesktopViewer.PrefUI
 
             if (noDevice)
             {
-                // Also removes category headers built above, since none of them received an item.
+                // No category received an item, so no header was added above either.
                 Items.Clear();
                 var item = new ToolStripMenuItem
                             {
@@ -322,27 +333,36 @@ namespace Obrotro.DesktopViewer.PrefUI
         {
             using (new TraceEntryExit(TraceModuleInstance.TraceVerbose))
             {
-                // if the device is already connected, we need to disconnect it.
-                var usbDevice = e.ClickedItem?.Tag as RedirectionManager.UsbDevice;
-
-                if (usbDevice != null && _usbManager != null)
+                try
                 {
-                    // The status read here belongs to the device object stored in Tag when the
-                    // menu was built.
-                    if (usbDevice.ConnectionStatus == RedirectionManager.UsbDeviceConnectionStatus.Connected)
+                    // if the device is already connected, we need to disconnect it.
+                    var usbDevice = e.ClickedItem?.Tag as RedirectionManager.UsbDevice;
+
+                    if (usbDevice != null && _usbManager != null)
                     {
-                        TraceModuleInstance.TraceError("D{0} was clicked, release it.", usbDevice.DeviceId);
-                        _usbManager.ReleaseDevice(usbDevice);
+                        // The status read here belongs to the device object stored in Tag when the
+                        // menu was built.
+                        if (usbDevice.ConnectionStatus == RedirectionManager.UsbDeviceConnectionStatus.Connected)
+                        {
+                            TraceModuleInstance.TraceError("D{0} was clicked, release it.", usbDevice.DeviceId);
+                            _usbManager.ReleaseDevice(usbDevice);
+                        }
+                        else
+                        {
+                            TraceModuleInstance.TraceError("D{0} was clicked, connect it.", usbDevice.DeviceId);
+                            _usbManager.AttachDevice(usbDevice);
+                        }
                     }
                     else
                     {
-                        TraceModuleInstance.TraceError("D{0} was clicked, connect it.", usbDevice.DeviceId);
-                        _usbManager.AttachDevice(usbDevice);
+                        TraceModuleInstance.TraceError("Could not process the request.");
                     }
                 }
-                else
+                catch (Exception exception)
                 {
-                    TraceModuleInstance.TraceError("Could not process the request.");
+                    // As for the top-level items, a failure is logged and not thrown into the
+                    // message loop.
+                    TraceModuleInstance.TraceError("Exception: {0}", exception.Message);
                 }
             }
         }

@@ -18,16 +18,18 @@ namespace Obrotro.DesktopViewer.PrefUI
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.ComboBox comboBox1;
 		private System.Windows.Forms.FlowLayoutPanel flowLayoutPanel_container;
+		private readonly float initialDpi;
 
 		public DpiSettingsDialog(float dpi)
 		{
+			initialDpi = dpi;
 			InitializeComponent();
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true);
 
 			// The list holds eleven entries, from 100 to 350 in steps of 25.
 			this.comboBox1.Items.AddRange(Enumerable.Range(0, 11).Select(x => (100 + 25 * x).ToString()).ToArray());
 			// If the truncated dpi value is not in the list, IndexOf returns -1 and nothing is
-			// selected. DPI would then throw, because it indexes with SelectedIndex.
+			// selected. DPI then gives the value the dialog was built with.
 			this.comboBox1.SelectedIndex = this.comboBox1.Items.IndexOf(((int)dpi).ToString());
 
 			// The old scale is the design DPI over 96. For example, 96 gives 1.0, and a window at
@@ -46,7 +48,7 @@ namespace Obrotro.DesktopViewer.PrefUI
 
 		public event EventHandler DpiSet;
 
-		public float DPI { get { return int.Parse((string)comboBox1.Items[comboBox1.SelectedIndex]); } }
+		public float DPI { get { return comboBox1.SelectedIndex < 0 ? initialDpi : int.Parse((string)comboBox1.Items[comboBox1.SelectedIndex]); } }
 
 		internal void PerformCustomScale(float scale, float initialScale)
 		{

@@ -21,7 +21,10 @@ namespace Obrotro.DesktopViewer.PrefUI
             using EntryExitTracker ent = TraceEntryExit();
 
             RectangleF defaultMonitor = new RectangleF(0, 0, 1, 1);
-            artificialMonitors.Add(new ArtificialMonitor(defaultMonitor, Graphics.FromHwnd(Handle).DpiX));
+            using (Graphics graphics = Graphics.FromHwnd(Handle))
+            {
+                artificialMonitors.Add(new ArtificialMonitor(defaultMonitor, graphics.DpiX));
+            }
 
             primaryMonitor = 0;
             splittedArtificialMonitor = artificialMonitors[primaryMonitor];
@@ -202,10 +205,10 @@ namespace Obrotro.DesktopViewer.PrefUI
                 new Point(drawRect.X + _DpiSettingsDialog_LocationOffset.X, drawRect.Y + _DpiSettingsDialog_LocationOffset.Y);
             dpiSettingsDialogList[monIndex].DpiSet += (object sender, EventArgs e) =>
             {
-                // The DPI is written to the monitor that was under the mouse at the last move,
-                // matched by top-left location, not to the monitor this dialog was made for. The
-                // monitor is replaced by a new instance with the same rectangle.
-                int monIndex = artificialMonitors.FindIndex(mon => (mon.LayoutRect.Location == splittedArtificialMonitor.LayoutRect.Location));
+                // The DPI is written to the monitor this dialog was made for, matched by top-left
+                // location, which its upper/left part keeps through a split. The monitor is
+                // replaced by a new instance with the same rectangle.
+                int monIndex = artificialMonitors.FindIndex(mon => (mon.LayoutRect.Location == artificialMonitor.LayoutRect.Location));
                 ArtificialMonitor oldMonitor = artificialMonitors[monIndex];
                 ArtificialMonitor newMonitor = new ArtificialMonitor(oldMonitor.LayoutRect, (sender as DpiSettingsDialog).DPI);
                 artificialMonitors[monIndex] = newMonitor;
@@ -289,20 +292,30 @@ namespace Obrotro.DesktopViewer.PrefUI
         /// <summary>
         /// The split monitor is removed and its two parts are appended at the end, in upper/left
         /// then lower/right order, each keeping the old DPI. Appending at the end is what lets
-        /// callers take Count - 1 as the index of the new second part.
+        /// callers take Count - 1 as the index of the new second part. The split monitor's DPI
+        /// dialog moves along to its upper/left part, so dialog i stays on monitor i.
         /// </summary>
         private void Split()
         {
             ArtificialMonitor prevPrimaryMonitor = artificialMonitors[primaryMonitor];
+            int splitIndex = artificialMonitors.IndexOf(splittedArtificialMonitor);
             artificialMonitors.Remove(splittedArtificialMonitor);
             artificialMonitors.Add(new ArtificialMonitor(ulLayoutRect, splittedArtificialMonitor.DPI));
             artificialMonitors.Add(new ArtificialMonitor(brLayoutRect, splittedArtificialMonitor.DPI));
+            DpiSettingsDialog splitDialog = dpiSettingsDialogList[splitIndex];
+            dpiSettingsDialogList.RemoveAt(splitIndex);
+            dpiSettingsDialogList.Add(splitDialog);
 
             // Monitors are matched by top-left location. The upper/left part keeps that location,
             // so when the primary is split, the primary becomes that part at index Count - 2.
             if (splittedArtificialMonitor.LayoutRect.Location == prevPrimaryMonitor.LayoutRect.Location)
             {
                 primaryMonitor = artificialMonitors.Count - 2;
+            }
+            else
+            {
+                // The monitors after the removed one moved down by one, the primary among them.
+                primaryMonitor = artificialMonitors.IndexOf(prevPrimaryMonitor);
             }
         }
 
@@ -400,7 +413,8 @@ namespace Obrotro.DesktopViewer.PrefUI
             // The label shows the line's position as a whole percentage of the control, for
             // example fraction 0.25 gives "25%".
             string legend = $"{Math.Round(splitLine.Key.Fraction * 100)}%";
-            Font font = new Font(new FontFamily("Consolas"), (8f * _CustomScale) / _InitialCustomScale);
+            using FontFamily fontFamily = new FontFamily("Consolas");
+            using Font font = new Font(fontFamily, (8f * _CustomScale) / _InitialCustomScale);
             SizeF legendSize = g.MeasureString(legend, font);
             // The measured pixel size is converted into normalized units so the label rectangle
             // can share coordinates with the layout.
@@ -422,7 +436,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             g.DrawLine(pen, p1Draw, pMid1);
             g.DrawLine(pen, pMid2, p2Draw);
 
-            StringFormat sf = new StringFormat();
+            using StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
 

@@ -197,33 +197,42 @@ public partial class PreferencesDialog : Form
 		// Starting the thread and joining it at once makes this synchronous, so the UI thread
 		// waits. Join also makes the field written on the thread visible to the null check below.
 		Thread t = new(() => {
-			string sesionName;
-
-			// For some reason using 0 as the session ID doesn't work here - it must be explicit
-			if (string.IsNullOrWhiteSpace(_SessionName))
+			// A failure here is traced and leaves the settings null for the check below, rather
+			// than ending the process from this thread.
+			try
 			{
-				CcmSdk.GetIcaProfileString(
-					_CcmSessionId,
-					CCMIcaProfileStringOption.ApplicationServersSection_ServerName,
-					out sesionName
-				);
+				string sesionName;
+
+				// For some reason using 0 as the session ID doesn't work here - it must be explicit
+				if (string.IsNullOrWhiteSpace(_SessionName))
+				{
+					CcmSdk.GetIcaProfileString(
+						_CcmSessionId,
+						CCMIcaProfileStringOption.ApplicationServersSection_ServerName,
+						out sesionName
+					);
+
+					TraceModule<MyTraceModuleInstaller>.TraceInformation(
+						"    CCMGetIcaProfileString result: [ApplicationServersSection_ServerName = {0}]",
+						sesionName
+					);
+				}
+				else
+				{
+					sesionName = _SessionName;
+				}
 
 				TraceModule<MyTraceModuleInstaller>.TraceInformation(
-					"    CCMGetIcaProfileString result: [ApplicationServersSection_ServerName = {0}]",
+					"    Using SessionName = {0}",
 					sesionName
 				);
+
+				_PerDesktopSettings = new PerDesktopSettings(sesionName);
 			}
-			else
+			catch (Exception ex)
 			{
-				sesionName = _SessionName;
+				TraceModule<MyTraceModuleInstaller>.TraceError("Exception: {0}", ex.Message);
 			}
-
-			TraceModule<MyTraceModuleInstaller>.TraceInformation(
-				"    Using SessionName = {0}",
-				sesionName
-			);
-
-			_PerDesktopSettings = new PerDesktopSettings(sesionName);
 		});
 		t.Start();
 		t.Join();

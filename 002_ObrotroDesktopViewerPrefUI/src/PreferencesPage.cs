@@ -81,6 +81,7 @@ namespace Obrotro.DesktopViewer.PrefUI
                     TraceModule<MyTraceModuleInstaller>.TraceInformation("PreferencesPage::instantiatedSecurityPolicyEditable : default value for InstantiatedSecurityPolicyEditable not defined");
                 }
             }
+            securityPolicyEditableRegistryKey?.Close();
             return instantiatedSecurityPolicyEditable;
         }
 

@@ -15,8 +15,10 @@ namespace Obrotro.DesktopViewer.PrefUI
         /// <summary>
         /// Counts live instances across the process; the last one disposed unregisters from
         /// AppReceiver, so every constructor increment must be matched by a Dispose(bool) call.
+        /// The finalizer thread changes it too, so both changes are interlocked.
         /// </summary>
         static int _instanceCount = 0;
+        private bool disposed = false;
         private UsbManager usbManager = null;
         private uint sessionID = 0;
         private UsbInsertDialog uid = null;
@@ -49,18 +51,27 @@ namespace Obrotro.DesktopViewer.PrefUI
         /// </summary>
         public UsbInsertNotfication()
         {
-            _instanceCount++;
+            Interlocked.Increment(ref _instanceCount);
 
             using (TraceModule<MyTraceModuleInstaller>.TraceEntryExit())
             {
                 ShowInsertDialogDelegate = new ParameterizedThreadStart(ShowInsertDialog);
             }
         }
-        protected virtual void Dispose(bool disposing)
+        /// <summary>
+        /// Reached by Dispose(), by the form's own Close and Dispose, and by both finalizers; the
+        /// instance is counted off once.
+        /// </summary>
+        protected override void Dispose(bool disposing)
         {
             using (TraceModule<MyTraceModuleInstaller>.TraceEntryExit())
             {
                 TraceModule<MyTraceModuleInstaller>.TraceInformation("Disposing: {0}", disposing);
+                if (disposed)
+                {
+                    return;
+                }
+                disposed = true;
 
                 // Tries to take the lock in 100 ms steps for up to WaitForNotificationMax, 5000
                 // ms, that is at most 50 attempts. If a dialog is holding the lock the whole time,
@@ -87,12 +98,12 @@ namespace Obrotro.DesktopViewer.PrefUI
                     }
                 }
 
-                _instanceCount--;
-                if (_instanceCount == 0)
+                if (Interlocked.Decrement(ref _instanceCount) == 0)
                 {
                     AppReceiver.UnRegister();
                 }
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -272,44 +283,54 @@ namespace Obrotro.DesktopViewer.PrefUI
             {
                 if (usbManager != null)
                 {
-                    // Devices that are still pending stay first and new inserts are appended. For
-                    // example, 2 pending and 3 new give 5, with the new ones at indices 2 to 4.
-                    int oldLen = 0, newLen = 0, totLen = 0;
-
-                    if (devices != null && devices.Length > 0)
+                    // The worker sends and clears the pending devices under this lock, so they
+                    // are merged under it as well.
+                    Monitor.Enter(shuttingDownLock);
+                    try
                     {
-                        oldLen = devices.Length;
-                    }
+                        // Devices that are still pending stay first and new inserts are appended. For
+                        // example, 2 pending and 3 new give 5, with the new ones at indices 2 to 4.
+                        int oldLen = 0, newLen = 0, totLen = 0;
 
-                    UsbDevice[] newDevices = usbManager.GetInsertList();
-                    if (newDevices != null && newDevices.Length > 0)
-                    {
-                        newLen = newDevices.Length;
-                    }
-
-                    // A null or empty list from either side adds 0, so totLen is 0 only when there
-                    // is nothing to show and devices then stays unchanged.
-                    totLen = oldLen + newLen;
-
-                    TraceModule<MyTraceModuleInstaller>.TraceInformation("UsbInsertNotfication::ShowInsertNotification : new length {0} and old length {1}", totLen, oldLen);
-
-                    if (totLen > 0)
-                    {
-                        UsbDevice[] tmpDevices = new UsbDevice[totLen];
-
-                        for (int iCtrOld = 0; iCtrOld < oldLen; iCtrOld++)
+                        if (devices != null && devices.Length > 0)
                         {
-                            tmpDevices[iCtrOld] = devices[iCtrOld];
+                            oldLen = devices.Length;
                         }
 
-                        for (int iCtrNew = 0; iCtrNew < newLen; iCtrNew++)
+                        UsbDevice[] newDevices = usbManager.GetInsertList();
+                        if (newDevices != null && newDevices.Length > 0)
                         {
-                            tmpDevices[iCtrNew + oldLen] = newDevices[iCtrNew];
+                            newLen = newDevices.Length;
                         }
 
+                        // A null or empty list from either side adds 0, so totLen is 0 only when there
+                        // is nothing to show and devices then stays unchanged.
+                        totLen = oldLen + newLen;
 
-                        devices = null;
-                        devices = tmpDevices;
+                        TraceModule<MyTraceModuleInstaller>.TraceInformation("UsbInsertNotfication::ShowInsertNotification : new length {0} and old length {1}", totLen, oldLen);
+
+                        if (totLen > 0)
+                        {
+                            UsbDevice[] tmpDevices = new UsbDevice[totLen];
+
+                            for (int iCtrOld = 0; iCtrOld < oldLen; iCtrOld++)
+                            {
+                                tmpDevices[iCtrOld] = devices[iCtrOld];
+                            }
+
+                            for (int iCtrNew = 0; iCtrNew < newLen; iCtrNew++)
+                            {
+                                tmpDevices[iCtrNew + oldLen] = newDevices[iCtrNew];
+                            }
+
+
+                            devices = null;
+                            devices = tmpDevices;
+                        }
+                    }
+                    finally
+                    {
+                        Monitor.Exit(shuttingDownLock);
                     }
                 }
                 else
@@ -376,13 +397,14 @@ namespace Obrotro.DesktopViewer.PrefUI
             using (TraceModule<MyTraceModuleInstaller>.TraceEntryExit())
             {
                 // Returns null instead of an empty array when no toast is pending or there are no
-                // devices; this is read without taking the lock.
-                if (notificationPresent && devices != null && devices.Length > 0)
+                // devices; this is read without taking the lock, once, as the worker may clear it.
+                UsbDevice[] pending = devices;
+                if (notificationPresent && pending != null && pending.Length > 0)
                 {
-                    string[] deviceIds = new string[devices.Length];
-                    for (int iCtrNew = 0; iCtrNew < devices.Length; iCtrNew++)
+                    string[] deviceIds = new string[pending.Length];
+                    for (int iCtrNew = 0; iCtrNew < pending.Length; iCtrNew++)
                     {
-                        deviceIds[iCtrNew] = devices[iCtrNew].DeviceId;
+                        deviceIds[iCtrNew] = pending[iCtrNew].DeviceId;
                     }
 
                     return deviceIds;
