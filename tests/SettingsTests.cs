@@ -43,6 +43,17 @@ namespace CDViewer.Tests
                 Assert.Throws<InvalidOperationException>(() => reader.SetSetting("Count", 1));
             }
             Assert.Contains("Count=42", File.ReadAllLines(file));
+
+            // Every global setting that is set is saved.
+            new GlobalSettings { ExtendConnectScreenMS = 1234, PreventCgpWarnings = true };
+            var saved = new GlobalSettings();
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ApplicationKey, true))
+            {
+                key.DeleteValue("ExtendConnectScreenMS", false);
+                key.DeleteValue("PreventCgpWarnings", false);
+            }
+            Assert.Equal(1234, saved.ExtendConnectScreenMS);
+            Assert.True(saved.PreventCgpWarnings);
         }
 
         [Fact]
@@ -50,11 +61,13 @@ namespace CDViewer.Tests
         {
             Registry.CurrentUser.CreateSubKey(ApplicationKey).Close();
             var settings = new PerDesktopSettings(name);
-            settings.ArtificialMonitorLayout = new ArtificialMonitorLayout(new[]
+            var set = new ArtificialMonitorLayout(new[]
             {
                 new ArtificialMonitor(new RectangleF(0, 0, 0.5f, 1), 96),
                 new ArtificialMonitor(new RectangleF(0.5f, 0, 0.5f, 1), 144),
             }, 1, true);
+            settings.ArtificialMonitorLayout = set;
+            Assert.Same(set, settings.ArtificialMonitorLayout);
             settings.Commit();
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ApplicationKey, true))
             {
@@ -107,6 +120,8 @@ namespace CDViewer.Tests
                     Tuple(Sized(monitor.Left, monitor.Top, monitor.Left + 420, monitor.Bottom + 100, 6)));
                 Assert.Equal((500, 140, 900, 360), Tuple(Sized(500, 100, 900, 400, 1)));
                 Assert.Equal((100, 380, 500, 600), Tuple(Sized(100, 100, 500, 600, 4)));
+                // An area on no monitor is taken as one at the origin.
+                Assert.Equal(Rectangle.Empty, new MonitorInfo(new Rectangle(-50000, -50000, 10, 10)).Bounds);
             });
         }
 

@@ -59,6 +59,7 @@ namespace CDViewer.Tests
                 int Top() => window.PointToScreen(Point.Empty).Y;
                 // Hidden above the session, then slid down to it and back.
                 Ui.Pump(() => toolbar.Bottom == Top());
+                Assert.Equal(toolbar.gripBar.Left - window.Left, toolbar.gripBar.WindowedRelativeXToParent);
 
                 Click(toolbar.gripBar.gripBarImage);
                 Ui.Pump(() => toolbar.GripBarDown && toolbar.Top == Top());

@@ -100,7 +100,7 @@ namespace Obrotro.DesktopViewer
                 {
                     TraceInformation("CommonToolbar: CommonToolbar: HighContrast.");
                     BackColor = SystemColors.Control;
-                    ForeColor = SystemColors.Control;
+                    ForeColor = SystemColors.ControlText;
                 }
 
                 this.gripBar = new CommonToolbarTag(this);
@@ -537,9 +537,12 @@ namespace Obrotro.DesktopViewer
 
                 TraceInformation("    Size before scaling = {0}", this.Size);
                 // Only size is applied. Flags SWP_NOMOVE, SWP_NOZORDER and SWP_NOACTIVATE keep the
-                // position, stacking order and focus unchanged. An empty saved rectangle resizes
-                // the window to zero.
-                NativeMethods.SetWindowPos(this.Handle, IntPtr.Zero, 0, 0, this._CustomScaleNewWindowSize.Width, this._CustomScaleNewWindowSize.Height, SetWindowPosFlags.SWP_NOMOVE | SetWindowPosFlags.SWP_NOZORDER | SetWindowPosFlags.SWP_NOACTIVATE);
+                // position, stacking order and focus unchanged. Before any DPI change has saved a
+                // rectangle, the size stays as it is.
+                if (!this._CustomScaleNewWindowSize.IsEmpty)
+                {
+                    NativeMethods.SetWindowPos(this.Handle, IntPtr.Zero, 0, 0, this._CustomScaleNewWindowSize.Width, this._CustomScaleNewWindowSize.Height, SetWindowPosFlags.SWP_NOMOVE | SetWindowPosFlags.SWP_NOZORDER | SetWindowPosFlags.SWP_NOACTIVATE);
+                }
 
                 TraceInformation("    Size after scaling = {0}", this.Size);
 
@@ -1660,7 +1663,7 @@ namespace Obrotro.DesktopViewer
             var localWallPaper = "";
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(@"Control Panel\\Desktop");
+                using var key = Registry.CurrentUser.OpenSubKey(@"Control Panel\\Desktop");
                 if (key != null)
                 {
                     var getValue = key.GetValue("WallPaper");
@@ -1724,7 +1727,7 @@ namespace Obrotro.DesktopViewer
         internal static void SelectSuitableFont(ToolbarButton control)
         {
             var text = control.buttonLabel.Text;
-            var g = control.CreateGraphics();
+            using var g = control.CreateGraphics();
             var font = control.buttonLabel.Font;
             var fontNext = font;
             var size = g.MeasureString(text, fontNext);

@@ -352,7 +352,7 @@ _________________________________________
 				DateTime epochBase = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 				// The whole seconds since the Unix epoch make each suggested file name differ from
 				// one second to the next.
-				int secondsSinceEpoch = (int)(DateTime.Now - epochBase).TotalSeconds;
+				int secondsSinceEpoch = (int)(DateTime.UtcNow - epochBase).TotalSeconds;
 				saveFileDialog.FileName = "Obrotro_CSI_" + this.transactionId + "_" + secondsSinceEpoch + ".txt";
 				if (saveFileDialog.ShowDialog() == DialogResult.OK)
 				{

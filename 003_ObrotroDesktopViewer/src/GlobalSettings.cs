@@ -150,6 +150,12 @@ namespace Obrotro.DesktopViewer
                 if (_DisableICOFocusFix != null)
                     store.SetSetting(DISABLE_ICO_FOCUS_FIX, (bool)_DisableICOFocusFix);
 
+                if (_ExtendConnectScreenMS != null)
+                    store.SetSetting(EXTEND_CONNECT_SCREEN_MS, (int)_ExtendConnectScreenMS);
+
+                if (_PreventCgpWarnings != null)
+                    store.SetSetting(PREVENT_CGP_WARNINGS, (bool)_PreventCgpWarnings);
+
                 if (_HelpButtonURL != null)
                     store.SetSetting(HELP_BUTTON_URL, (string)_HelpButtonURL);
 

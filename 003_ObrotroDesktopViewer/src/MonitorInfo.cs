@@ -45,6 +45,11 @@ namespace Obrotro.DesktopViewer
                 }
             }
 
+            if (monitorList.Count == 0)
+            {
+                bounds_topleft = bounds_bottomright = Point.Empty;
+            }
+
             // Right and Bottom are exclusive, so the difference is the width and height. For
             // example, screens (0,0,1920,1080) and (1920,0,1280,1024) give 3200x1080.
             var bounds_size = new Size(bounds_bottomright.X - bounds_topleft.X, bounds_bottomright.Y - bounds_topleft.Y);

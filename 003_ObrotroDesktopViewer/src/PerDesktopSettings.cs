@@ -56,8 +56,9 @@ namespace Obrotro.DesktopViewer
             }
             DataStore store = DataStore.Create (uniqueId, configFilePath, false); // not writable
             // A missing or unparsable display mode falls back to WINDOWED. It is assigned through
-            // the property, so a stored UNKNOWN or COUNT throws here.
+            // the property, so a stored UNKNOWN or COUNT throws here. Loading it is no change.
             displayMode = EnumValueFromText ((string)store.GetSetting (DISPLAY_SETTING), typeof (DisplayMode)) as DisplayMode? ?? DEFAULT_DisplayMode;
+            displayMode_Changed = false;
             LoadMonitorLayoutFromRegistry ();
             // let's get all other settings while it is open
             MiniToolbarOffset = (int?)store.GetSetting (MINI_TOOLBAR_OFFSET_SETTING, typeof (int));
@@ -218,9 +219,12 @@ namespace Obrotro.DesktopViewer
         {
             get
             {
-                // Every read reloads the layout from the registry. This discards any value set but
-                // not yet committed.
-                LoadMonitorLayoutFromRegistry ();
+                // A read reloads the layout from the registry, unless a layout was set and not yet
+                // committed.
+                if (!artificialMonitorLayout_Changed)
+                {
+                    LoadMonitorLayoutFromRegistry ();
+                }
                 return _artificialMonitorLayout;
             }
             set
@@ -291,7 +295,7 @@ namespace Obrotro.DesktopViewer
         {
             try
             {
-                RegistryKey applicationKey = Registry.CurrentUser.OpenSubKey ("SOFTWARE\\Obrotro\\XenDesktop\\DesktopViewer");
+                using RegistryKey applicationKey = Registry.CurrentUser.OpenSubKey ("SOFTWARE\\Obrotro\\XenDesktop\\DesktopViewer");
                 string layoutSetting = (string)applicationKey.GetValue ("MonitorTable");
 
                 // The count must be 1 to 8 and the primary index 0 to 7. Anything else fails the

@@ -208,7 +208,7 @@ namespace Obrotro.DesktopViewer
             // With a default DPI set, the rendered text will use 3 pixels on each side.
             // These constants can be adjusted though results will likely vary based on the display and font
 
-            Graphics graph = this.CreateGraphics();
+            using Graphics graph = this.CreateGraphics();
             SizeF size = graph.MeasureString(input, this.Font); ;
             Rectangle rect = this.ClientRectangle;
             int rectWidth = rect.Width;

@@ -238,7 +238,7 @@ namespace Obrotro.DesktopViewer
             int BeginPos = GrabbedLeftOrRight ? NewSize.Top : NewSize.Left;
             int EndPos = GrabbedLeftOrRight ? NewSize.Bottom : NewSize.Right;
             bool WindowPastMonitorBegin = BeginPos >= MonitorBeginPos;
-            bool WindowPastMonitorEnd = EndPos < MonitorLength;
+            bool WindowPastMonitorEnd = EndPos < MonitorBeginPos + MonitorLength;
             int Sizediff = CalcLengthEdge - LengthEdge;
             // Parity of the edge sum: 0 or 1 for non-negative coordinates. C#'s % keeps the sign,
             // so an odd negative sum gives -1.
@@ -258,11 +258,11 @@ namespace Obrotro.DesktopViewer
                         BeginPos = MonitorBeginPos;
                     }
 
-                    if (BeginPos + CalcLengthEdge > MonitorLength) //hit the end border
+                    if (BeginPos + CalcLengthEdge > MonitorBeginPos + MonitorLength) //hit the end border
                     {
                         // Checked after the begin border, so the end border wins when both are
                         // crossed.
-                        BeginPos = MonitorLength - CalcLengthEdge;
+                        BeginPos = MonitorBeginPos + MonitorLength - CalcLengthEdge;
                     }
                 }
                 else if (WindowPastMonitorBegin)    //Others are just moving the Begin Pos so the window stays inside
