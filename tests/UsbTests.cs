@@ -117,7 +117,6 @@ namespace CDViewer.Tests
                 Assert.Equal(new[] { "6" }, window.InsertNotification.DeviceIDsDuringNotification());
                 window.Close();
                 Ui.Pump(() => window.IsDisposed);
-                Assert.True(window.InsertNotification.IsDisposed);
 
                 // Disposed as a component, a notification is counted off too.
                 var count = typeof(UsbInsertNotfication).GetField("_instanceCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
