@@ -123,7 +123,7 @@ internal partial class ArtificialMonitorLayoutPage : PreferencesPage
 
         HeadingLabel.Font = new Font(
             "Segoe UI", 11F * scaleChange,
-            FontStyle.Regular, GraphicsUnit.Point, (byte)0
+            FontStyle.Regular, GraphicsUnit.Point, 0
         );
         HeadingLabel.Margin = new Padding(
             (int)Math.Floor(3F * CustomScale),
@@ -140,7 +140,7 @@ internal partial class ArtificialMonitorLayoutPage : PreferencesPage
 
         horizontalRadioButton.Font = new Font(
             "Segoe UI", 10F * scaleChange,
-            FontStyle.Regular, GraphicsUnit.Point, (byte)0
+            FontStyle.Regular, GraphicsUnit.Point, 0
         );
         horizontalRadioButton.Margin =
             new Padding((int)Math.Floor(3F * CustomScale));
@@ -148,7 +148,7 @@ internal partial class ArtificialMonitorLayoutPage : PreferencesPage
 
         verticalRadioButton.Font = new Font(
             "Segoe UI", 10F * scaleChange,
-            FontStyle.Regular, GraphicsUnit.Point, (byte)0
+            FontStyle.Regular, GraphicsUnit.Point, 0
         );
         verticalRadioButton.Margin =
             new Padding((int)Math.Floor(3F * CustomScale));
@@ -156,7 +156,7 @@ internal partial class ArtificialMonitorLayoutPage : PreferencesPage
 
         resetDrawingBoardButton.Font = new Font(
             "Segoe UI", 10F * scaleChange,
-            FontStyle.Regular, GraphicsUnit.Point, (byte)0
+            FontStyle.Regular, GraphicsUnit.Point, 0
         );
 
         // The drawing view gets both scales, after its own size has been set above.

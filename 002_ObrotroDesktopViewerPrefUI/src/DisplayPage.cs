@@ -121,16 +121,16 @@ namespace Obrotro.DesktopViewer.PrefUI
 			flowLayoutPanel_row2_col2.Margin = new Padding((int)Math.Floor(3f * CustomScale));
 			flowLayoutPanel_row2_col2.Size = new Size((int)Math.Floor(80f * CustomScale), (int)Math.Floor(260f * CustomScale));
 
-			HeadingLabel.Font = new Font("Segoe UI", 11f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			HeadingLabel.Font = new Font("Segoe UI", 11f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			HeadingLabel.Margin = new Padding((int)Math.Floor(3f * CustomScale), 0, (int)Math.Floor(3f * CustomScale), 0);
 
-			radioButton_BestResolution.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			radioButton_BestResolution.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			radioButton_BestResolution.Margin = new Padding((int)Math.Floor(5f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
 			// The radio button's own scaling is delegated to its PerformCustomScale, which takes
 			// the absolute scale rather than the font ratio.
 			radioButton_BestResolution.PerformCustomScale(CustomScale);
 
-			label_BestResolution.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			label_BestResolution.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			// The 22-pixel left margin indents the description below its radio button, leaving
 			// space for the button glyph.
 			label_BestResolution.Margin = new Padding((int)Math.Floor(22f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
@@ -138,19 +138,19 @@ namespace Obrotro.DesktopViewer.PrefUI
 			// limit and grows downward.
 			label_BestResolution.MaximumSize = new Size((int)Math.Floor(330f * CustomScale), 0);
 
-			radioButton_ScaleToFit.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			radioButton_ScaleToFit.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			radioButton_ScaleToFit.Margin = new Padding((int)Math.Floor(5f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
 			radioButton_ScaleToFit.PerformCustomScale(CustomScale);
 
-			label_ScaleToFit.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			label_ScaleToFit.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			label_ScaleToFit.Margin = new Padding((int)Math.Floor(22f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
 			label_ScaleToFit.MaximumSize = new Size((int)Math.Floor(330f * CustomScale), 0);
 
-			radioButton_ActualSize.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			radioButton_ActualSize.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			radioButton_ActualSize.Margin = new Padding((int)Math.Floor(5f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
 			radioButton_ActualSize.PerformCustomScale(CustomScale);
 
-			label_ActualSize.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			label_ActualSize.Font = new Font("Segoe UI", 10f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 			label_ActualSize.Margin = new Padding((int)Math.Floor(22f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale), (int)Math.Floor(3f * CustomScale));
 			label_ActualSize.MaximumSize = new Size((int)Math.Floor(330f * CustomScale), 0);
 

@@ -36,7 +36,7 @@ namespace Obrotro.DesktopViewer.PrefUI
 			// 144 DPI gives a new scale of 1.5.
 			float OldScale = this.CurrentAutoScaleDimensions.Width / 96f;
 			// Reading Handle forces the window handle to be created here in the constructor.
-			float newDpi = (float)NativeMethods.GetDpiForWindow(this.Handle) / 96f;
+			float newDpi = NativeMethods.GetDpiForWindow(this.Handle) / 96f;
 
 			PerformCustomScale(newDpi, OldScale);
 		}
@@ -53,7 +53,7 @@ namespace Obrotro.DesktopViewer.PrefUI
 		internal void PerformCustomScale(float scale, float initialScale)
 		{
 			var percent = scale / initialScale;
-			this.Font = new Font("Segoe UI", 9f * percent, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			this.Font = new Font("Segoe UI", 9f * percent, FontStyle.Regular, GraphicsUnit.Point, 0);
 
 			label1.Margin = new Padding((int)Math.Floor(3f * scale));
 			comboBox1.Margin = new Padding((int)Math.Floor(3f * scale));

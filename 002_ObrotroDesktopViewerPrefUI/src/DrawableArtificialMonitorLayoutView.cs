@@ -618,7 +618,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             _DpiSettingsDialog_LocationOffset = new Point((int)Math.Floor(11 * scale), (int)Math.Floor(6 * scale));
             _PrimaryMonitorLabel_LocationOffset = new Point((int)Math.Floor(14 * scale), (int)Math.Floor(32 * scale));
 
-            label_primaryMonitor.Font = new Font("Segoe UI", (9 * scaleRatio), FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            label_primaryMonitor.Font = new Font("Segoe UI", (9 * scaleRatio), FontStyle.Regular, GraphicsUnit.Point, 0);
             label_primaryMonitor.Margin = new Padding((int)Math.Floor(3 * scale), 0, (int)Math.Floor(3 * scale), 0);
             ChangePrimaryMonitorLabel();
 
@@ -676,7 +676,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             AutoScaleMode = AutoScaleMode.Dpi;
             BackColor = SystemColors.Control;
             Controls.Add(label_primaryMonitor);
-            Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
             Name = "DrawableArtificialMonitorLayoutView";
             Size = new Size(300, 300);
 

@@ -123,20 +123,20 @@ internal partial class FileAccessPage : PreferencesPage
         flowLayoutPanel_row1.Padding = new Padding((int)Math.Floor(16.0f * CustomScale));
         flowLayoutPanel_row2.Margin = new Padding((int)Math.Floor(3.0f * CustomScale));
         flowLayoutPanel_row2.Padding = new Padding((int)Math.Floor(16.0f * CustomScale));
-        HeadingLabel.Font = new Font("Segoe UI", 11.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        HeadingLabel.Font = new Font("Segoe UI", 11.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         HeadingLabel.Margin = new Padding((int)Math.Floor(3.0f * CustomScale), 0, (int)Math.Floor(3.0f * CustomScale), 0);
-        label_row2col1.Font = new Font("Segoe UI Semibold", 11.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        label_row2col1.Font = new Font("Segoe UI Semibold", 11.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         label_row2col1.Margin = new Padding((int)Math.Floor(3.0f * CustomScale), 0, (int)Math.Floor(3.0f * CustomScale), 0);
-        buttonReadWrite.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        buttonReadWrite.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         buttonReadWrite.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
         buttonReadWrite.PerformCustomScale(CustomScale);
-        buttonReadOnly.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        buttonReadOnly.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         buttonReadOnly.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
         buttonReadOnly.PerformCustomScale(CustomScale);
-        buttonNoAccess.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        buttonNoAccess.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         buttonNoAccess.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
         buttonNoAccess.PerformCustomScale(CustomScale);
-        buttonPrompt.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+        buttonPrompt.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
         buttonPrompt.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
         buttonPrompt.PerformCustomScale(CustomScale);
     }

@@ -66,7 +66,7 @@ internal class MicWebcamPage : PreferencesPage
         Size = new Size((int)Math.Floor(784.0f * CustomScale), (int)Math.Floor(460.0f * CustomScale));
         foreach (CtxRadioButton button in new[] { _Use, _DontUse, _Ask })
         {
-            button.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+            button.Font = new Font("Segoe UI", 10.0f * fontScale, FontStyle.Regular, GraphicsUnit.Point, 0);
             button.Margin = new Padding((int)Math.Floor(8.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale), (int)Math.Floor(3.0f * CustomScale));
             button.PerformCustomScale(CustomScale);
         }

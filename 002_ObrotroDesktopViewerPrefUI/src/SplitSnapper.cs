@@ -24,7 +24,7 @@ namespace Obrotro.DesktopViewer.PrefUI
                 if (fraction <= (snapPoints[i] + snapPoints[i + 1]) / 2)
                 {
                     //Copied the value to avoid Split.Fraction float value change issue due to large number of decimal value
-                    return (float)Math.Round((double)snapPoints[i],4);
+                    return (float)Math.Round(snapPoints[i], 4);
                 }
             }
             // Also taken for a single snap point, and for any fraction above the last midpoint.

@@ -168,7 +168,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             // _titleLabel
             // 
             resources.ApplyResources(this._titleLabel, "_titleLabel");
-            this._titleLabel.Font = new System.Drawing.Font("Segoe UI", 14F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._titleLabel.Font = new System.Drawing.Font("Segoe UI", 14F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             this._titleLabel.Name = "_titleLabel";
             this._titleLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
@@ -176,7 +176,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             // 
             resources.ApplyResources(this._bodyLabel, "_bodyLabel");
             this._bodyLabel.AccessibleName = "Diagnostic test information";
-            this._bodyLabel.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._bodyLabel.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._bodyLabel.Name = "_bodyLabel";
             this._bodyLabel.TextAlign = System.Drawing.ContentAlignment.TopLeft;
             // 
@@ -184,7 +184,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             // 
             resources.ApplyResources(this._shareButton, "_shareButton");
             this._shareButton.AccessibleName = "Allow diagnostic test button";
-            this._shareButton.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._shareButton.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._shareButton.Name = "_shareButton";
             this._shareButton.UseVisualStyleBackColor = true;
             // 
@@ -193,7 +193,7 @@ namespace Obrotro.DesktopViewer.PrefUI
             resources.ApplyResources(this._dontShareButton, "_dontShareButton");
             this._dontShareButton.AccessibleName = "Deny diagnostic test button";
             this._dontShareButton.DialogResult = DialogResult.Cancel;
-            this._dontShareButton.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this._dontShareButton.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this._dontShareButton.Name = "_dontShareButton";
             this._dontShareButton.UseVisualStyleBackColor = true;
             // 
