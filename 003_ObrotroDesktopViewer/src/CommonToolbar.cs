@@ -1108,7 +1108,7 @@ namespace Obrotro.DesktopViewer
                 toolBarLocation = new Point(tagLocation.X + this.gripBar.Width - Width, toolBarLocation.Y);
             }
 
-            SetSlidePosition(toolBarLocation, (int)(e.Val * (float)Height));
+            SetSlidePosition(toolBarLocation, (int)(e.Val * Height));
         }
 
         /// <summary>
@@ -2005,10 +2005,10 @@ namespace Obrotro.DesktopViewer
         /// </summary>
         public void ShowConnectionDetailsButton()
         {
-            this.BeginInvoke((Action)(() =>
+            this.BeginInvoke(() =>
             {
                 ConnectionDetails_Button.Visible = true;
-            }));
+            });
         }
 
         protected override void Dispose(bool disposing)
@@ -2082,7 +2082,7 @@ namespace Obrotro.DesktopViewer
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
-            this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(0)))), ((int)(((byte)(42)))));
+            this.BackColor = System.Drawing.Color.FromArgb(0, 0, 42);
             this.ControlBox = false;
             this.Controls.Add(this.buttonFlowPanel);
             this.DoubleBuffered = true;
@@ -2092,7 +2092,7 @@ namespace Obrotro.DesktopViewer
             this.Name = "CommonToolbar";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
-            this.TransparencyKey = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(0)))), ((int)(((byte)(42)))));
+            this.TransparencyKey = System.Drawing.Color.FromArgb(0, 0, 42);
             this.Activated += new System.EventHandler(this.GiantToolBar_Activated);
             this.Deactivate += new System.EventHandler(this.GaintToolBar_Deactivate);
             this.MouseEnter += new System.EventHandler(this.MouseEnterHandler);

@@ -382,14 +382,14 @@ internal class CommonToolbarTag : Form
 			if (isWindowedMode)
 			{
 				// Calculate location of tool bar relative to parent.
-				WindowedRelativeXToParent = (int)(Location.X - parentFormLocation.X);
-				WindowedRelativeYToParent = (int)(Location.Y - parentFormLocation.Y);
+				WindowedRelativeXToParent = Location.X - parentFormLocation.X;
+				WindowedRelativeYToParent = Location.Y - parentFormLocation.Y;
 			}
 			else
 			{
 				// Calculate location of tool bar relative to parent.
-				FullscreenRelativeXToParent = (int)(Location.X - parentFormLocation.X);
-				FullscreenRelativeYToParent = (int)(Location.Y - parentFormLocation.Y);
+				FullscreenRelativeXToParent = Location.X - parentFormLocation.X;
+				FullscreenRelativeYToParent = Location.Y - parentFormLocation.Y;
 			}
 		}
 		catch (Exception e)

@@ -569,27 +569,27 @@ _________________________________________
 			//
 			resources.ApplyResources(this.connectionStrengthDescriptionLabel, "connectionStrengthDescriptionLabel");
 			this.flowLayoutPanel1.SetFlowBreak(this.connectionStrengthDescriptionLabel, true);
-			this.connectionStrengthDescriptionLabel.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(200)))), ((int)(((byte)(200)))), ((int)(((byte)(200)))));
+			this.connectionStrengthDescriptionLabel.ForeColor = System.Drawing.Color.FromArgb(200, 200, 200);
 			this.connectionStrengthDescriptionLabel.Name = "connectionStrengthDescriptionLabel";
 			//
 			// showHideDetailsLinkLabel
 			//
 			resources.ApplyResources(this.showHideDetailsLinkLabel, "showHideDetailsLinkLabel");
-			this.showHideDetailsLinkLabel.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(133)))), ((int)(((byte)(227)))), ((int)(((byte)(229)))));
+			this.showHideDetailsLinkLabel.LinkColor = System.Drawing.Color.FromArgb(133, 227, 229);
 			this.showHideDetailsLinkLabel.Name = "showHideDetailsLinkLabel";
 			this.showHideDetailsLinkLabel.TabStop = true;
 			this.showHideDetailsLinkLabel.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.showHideDetailsLinkLabel_LinkClicked);
 			//
 			// separator2
 			//
-			this.separator2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(153)))), ((int)(((byte)(153)))), ((int)(((byte)(153)))));
+			this.separator2.BackColor = System.Drawing.Color.FromArgb(153, 153, 153);
 			this.flowLayoutPanel3.SetFlowBreak(this.separator2, true);
 			resources.ApplyResources(this.separator2, "separator2");
 			this.separator2.Name = "separator2";
 			//
 			// separator1
 			//
-			this.separator1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(153)))), ((int)(((byte)(153)))), ((int)(((byte)(153)))));
+			this.separator1.BackColor = System.Drawing.Color.FromArgb(153, 153, 153);
 			this.flowLayoutPanel3.SetFlowBreak(this.separator1, true);
 			resources.ApplyResources(this.separator1, "separator1");
 			this.separator1.Name = "separator1";
@@ -605,8 +605,8 @@ _________________________________________
 			// downloadLogButton
 			//
 			resources.ApplyResources(this.downloadLogButton, "downloadLogButton");
-			this.downloadLogButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(133)))), ((int)(((byte)(227)))), ((int)(((byte)(229)))));
-			this.downloadLogButton.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(((int)(((byte)(133)))), ((int)(((byte)(227)))), ((int)(((byte)(229)))));
+			this.downloadLogButton.BackColor = System.Drawing.Color.FromArgb(133, 227, 229);
+			this.downloadLogButton.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(133, 227, 229);
 			this.downloadLogButton.FlatAppearance.BorderSize = 2;
 			this.downloadLogButton.ForeColor = System.Drawing.Color.Black;
 			this.downloadLogButton.Name = "downloadLogButton";
@@ -617,9 +617,9 @@ _________________________________________
 			//
 			resources.ApplyResources(this.copyLogButton, "copyLogButton");
 			this.copyLogButton.BackColor = System.Drawing.Color.Black;
-			this.copyLogButton.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(((int)(((byte)(133)))), ((int)(((byte)(227)))), ((int)(((byte)(229)))));
+			this.copyLogButton.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(133, 227, 229);
 			this.copyLogButton.FlatAppearance.BorderSize = 2;
-			this.copyLogButton.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(133)))), ((int)(((byte)(227)))), ((int)(((byte)(229)))));
+			this.copyLogButton.ForeColor = System.Drawing.Color.FromArgb(133, 227, 229);
 			this.copyLogButton.Name = "copyLogButton";
 			this.copyLogButton.UseVisualStyleBackColor = false;
 			this.copyLogButton.Click += new System.EventHandler(this.copyLogButton_Click);
@@ -656,7 +656,7 @@ _________________________________________
 			// flowLayoutPanel3
 			//
 			resources.ApplyResources(this.flowLayoutPanel3, "flowLayoutPanel3");
-			this.flowLayoutPanel3.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(82)))), ((int)(((byte)(82)))), ((int)(((byte)(82)))));
+			this.flowLayoutPanel3.BackColor = System.Drawing.Color.FromArgb(82, 82, 82);
 			this.flowLayoutPanel3.Controls.Add(this.localDetailsTableLayout);
 			this.flowLayoutPanel3.Controls.Add(this.separator1);
 			this.flowLayoutPanel3.Controls.Add(this.metricsLabel);
@@ -722,14 +722,14 @@ _________________________________________
 			//
 			resources.ApplyResources(this.metricsLabel, "metricsLabel");
 			this.flowLayoutPanel3.SetFlowBreak(this.metricsLabel, true);
-			this.metricsLabel.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(212)))), ((int)(((byte)(212)))), ((int)(((byte)(212)))));
+			this.metricsLabel.ForeColor = System.Drawing.Color.FromArgb(212, 212, 212);
 			this.metricsLabel.Name = "metricsLabel";
 			//
 			// localLabel
 			//
 			resources.ApplyResources(this.localLabel, "localLabel");
 			this.flowLayoutPanel3.SetFlowBreak(this.localLabel, true);
-			this.localLabel.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(212)))), ((int)(((byte)(212)))), ((int)(((byte)(212)))));
+			this.localLabel.ForeColor = System.Drawing.Color.FromArgb(212, 212, 212);
 			this.localLabel.Name = "localLabel";
 			//
 			// tableLayoutLocalPanel
@@ -784,7 +784,7 @@ _________________________________________
 			//
 			// separator3
 			//
-			this.separator3.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(153)))), ((int)(((byte)(153)))), ((int)(((byte)(153)))));
+			this.separator3.BackColor = System.Drawing.Color.FromArgb(153, 153, 153);
 			this.flowLayoutPanel3.SetFlowBreak(this.separator3, true);
 			resources.ApplyResources(this.separator3, "separator3");
 			this.separator3.Name = "separator3";
@@ -793,7 +793,7 @@ _________________________________________
 			//
 			resources.ApplyResources(this.remoteLabel, "remoteLabel");
 			this.flowLayoutPanel3.SetFlowBreak(this.remoteLabel, true);
-			this.remoteLabel.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(212)))), ((int)(((byte)(212)))), ((int)(((byte)(212)))));
+			this.remoteLabel.ForeColor = System.Drawing.Color.FromArgb(212, 212, 212);
 			this.remoteLabel.Name = "remoteLabel";
 			//
 			// ConnectionDetailsDialog

@@ -31,7 +31,7 @@ namespace Obrotro.DesktopViewer
         {
             return configFilePath == null
                 ? new RegistryDataStore(uniqueId, readOnlyAccess)
-                : (DataStore)new FileDataStore(uniqueId, configFilePath, readOnlyAccess);
+                : new FileDataStore(uniqueId, configFilePath, readOnlyAccess);
         }
 
         public object GetSetting(string name)
@@ -58,7 +58,7 @@ namespace Obrotro.DesktopViewer
                 {
                     return flag;
                 }
-                return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number != 0 : (object)null;
+                return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number != 0 : null;
             }
             try
             {

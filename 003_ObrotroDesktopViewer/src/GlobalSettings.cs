@@ -157,7 +157,7 @@ namespace Obrotro.DesktopViewer
                     store.SetSetting(PREVENT_CGP_WARNINGS, (bool)_PreventCgpWarnings);
 
                 if (_HelpButtonURL != null)
-                    store.SetSetting(HELP_BUTTON_URL, (string)_HelpButtonURL);
+                    store.SetSetting(HELP_BUTTON_URL, _HelpButtonURL);
 
                 if (_ResizeOverlayTimeMS != null)
                     store.SetSetting(RESIZE_OVERLAY_TIME_MS, (int)_ResizeOverlayTimeMS);

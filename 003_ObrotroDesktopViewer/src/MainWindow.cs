@@ -444,7 +444,7 @@ namespace Obrotro.DesktopViewer
                 ConnectionReport report = engine.Measure();
                 try
                 {
-                    BeginInvoke((Action)(() => UpdateConnectionStrength(report)));
+                    BeginInvoke(() => UpdateConnectionStrength(report));
                 }
                 catch (InvalidOperationException)
                 {

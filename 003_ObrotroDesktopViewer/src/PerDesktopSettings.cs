@@ -328,7 +328,7 @@ namespace Obrotro.DesktopViewer
                     float actheight = (bottom - top) / 100.0f;
 
                     RectangleF layoutRect = new RectangleF (actleft, acttop, actwidth, actheight);
-                    ArtificialMonitor monitor = new ArtificialMonitor (layoutRect, (float)monDpi);
+                    ArtificialMonitor monitor = new ArtificialMonitor (layoutRect, monDpi);
                     artificialMonitors.Add (monitor);
                 }
 

@@ -80,7 +80,7 @@ namespace Obrotro.DesktopViewer
             // 
             // sizingImage
             // 
-            sizingImage.BackColor = Color.FromArgb(((int)(((byte)(201)))), ((int)(((byte)(205)))), ((int)(((byte)(213)))));
+            sizingImage.BackColor = Color.FromArgb(201, 205, 213);
             sizingImage.Dock = DockStyle.Fill;
             sizingImage.Location = new Point(0, 0);
             sizingImage.Name = "sizingImage";

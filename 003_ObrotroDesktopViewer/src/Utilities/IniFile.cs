@@ -42,7 +42,7 @@ namespace Obrotro.DesktopViewer.Utilities
         /// <summary>The keys of a section in file order; none for a missing section.</summary>
         public IEnumerable<string> GetSectionKeys(string section)
         {
-            return sections.TryGetValue(section, out var keys) ? keys.Keys : (IEnumerable<string>)Array.Empty<string>();
+            return sections.TryGetValue(section, out var keys) ? keys.Keys : Array.Empty<string>();
         }
 
         /// <summary>Null when the section or key is missing.</summary>
