@@ -26,7 +26,7 @@ namespace Obrotro.CDViewer
             {
                 // Returns at once on the client path, or once the server has stopped.
                 NpLauncher.Launch(parameters);
-                uiThread.BeginInvoke((Action)Application.ExitThread);
+                uiThread.BeginInvoke(Application.ExitThread);
             });
             launcher.IsBackground = true;
             launcher.Start();
@@ -42,7 +42,7 @@ namespace Obrotro.CDViewer
             {
                 CmdLineParams.TryReadMemMappedIcaFile(parameters);
             }
-            uiThread.BeginInvoke((Action)(() => OpenSession(parameters)));
+            uiThread.BeginInvoke(() => OpenSession(parameters));
         }
 
         private static void OpenSession(CmdLineParams parameters)
