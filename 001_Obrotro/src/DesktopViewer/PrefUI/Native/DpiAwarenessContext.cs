@@ -7,8 +7,8 @@ namespace Obrotro.DesktopViewer.Native
     {
         Unaware = -1,
         SystemAware = -2,
-        PerMonitorAware = (-3),
-        PerMonitorAwareV2 = (-4),
-        UnawareGdiScaled = (-5)
+        PerMonitorAware = -3,
+        PerMonitorAwareV2 = -4,
+        UnawareGdiScaled = -5
     }
 }

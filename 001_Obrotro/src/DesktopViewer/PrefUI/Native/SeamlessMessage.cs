@@ -6,7 +6,7 @@ namespace Obrotro.DesktopViewer.Native
     internal enum SeamlessMessage : uint
     {
         /// <summary>
-        /// Message to send to update Seamless Rendering region <see cref="P:Obrotro.DesktopViewer.PrefUI.Native.RECT.Left" /><see cref="P:Obrotro.DesktopViewer.PrefUI.Native.RECT.Top" />
+        /// Message to send to update Seamless Rendering region <see cref="RECT.Left" /><see cref="RECT.Top" />
         /// <para>
         /// lParam - Ptr to RECT containing new offset values
         /// wParam - Unused (use 0)
