@@ -173,7 +173,7 @@ namespace CDViewer.Tests
 
                 // The upper monitor's dialog, reached after the pointer was over the lower one.
                 Mouse(view, "OnMouseMove", MouseButtons.None, 150, 250);
-                ((ComboBox)dialogs[0].Controls.Find("comboBox1", true).Single()).SelectedItem = "150";
+                ((ComboBox)dialogs[0].Controls.Find("comboBox_Dpi", true).Single()).SelectedItem = "150";
                 Assert.Equal(150, Monitor(0).DPI);
                 Assert.NotEqual(150, Monitor(0.5f).DPI);
 

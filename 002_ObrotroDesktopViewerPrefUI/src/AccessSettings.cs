@@ -26,18 +26,18 @@ internal class AccessSettings
 
     public bool Remember;
 
-    public bool AllowPerisit;
+    public bool AllowPersist;
 
     public void SetAbsoluteValue(int value)
     {
         securitySetting = (icoSecuritySetting)(value & SettingMask);
         Enabled = (value & DisabledBit) == 0;
         Remember = (value & RememberBit) != 0;
-        AllowPerisit = (value & NoPersistBit) == 0;
+        AllowPersist = (value & NoPersistBit) == 0;
     }
 
     public int GetAbsoluteValue()
     {
-        return (int)securitySetting | (Enabled ? 0 : DisabledBit) | (Remember ? RememberBit : 0) | (AllowPerisit ? 0 : NoPersistBit);
+        return (int)securitySetting | (Enabled ? 0 : DisabledBit) | (Remember ? RememberBit : 0) | (AllowPersist ? 0 : NoPersistBit);
     }
 }

@@ -48,7 +48,7 @@ public class CtxRadioButton : RadioButton
         g.SmoothingMode = SmoothingMode.AntiAlias;
 
         // Draw outer circle
-        RectangleF innerBounds = new RectangleF
+        RectangleF outerBounds = new RectangleF
         {
             X = 0.5f,
             Y = (Height - _CheckBorderSize * _CustomScale) / 2,
@@ -57,9 +57,9 @@ public class CtxRadioButton : RadioButton
         };
 
         // Draw inner circle
-        RectangleF outerBounds = new RectangleF
+        RectangleF innerBounds = new RectangleF
         {
-            X = innerBounds.X + (innerBounds.Width - _CheckSize * _CustomScale) / 2,
+            X = outerBounds.X + (outerBounds.Width - _CheckSize * _CustomScale) / 2,
             Y = (Height - _CheckSize * _CustomScale) / 2,
             Width = _CheckSize * _CustomScale,
             Height = _CheckSize * _CustomScale
@@ -73,10 +73,10 @@ public class CtxRadioButton : RadioButton
         // The whole control is repainted here, so the clear must come before the circle and text
         // are drawn.
         g.Clear(BackColor);
-        g.DrawEllipse(pen, innerBounds);
+        g.DrawEllipse(pen, outerBounds);
         if (Checked)
         {
-            g.FillEllipse(brush, outerBounds);
+            g.FillEllipse(brush, innerBounds);
         }
 
         // Draw text right-aligned to the radio button

@@ -396,20 +396,20 @@ namespace Obrotro.DesktopViewer.PrefUI
                     else
                     {// or any other USB device?
                         // if the device is already connected, we need to disconnect it.
-                        var idev = e.ClickedItem.Tag as RedirectionManager.UsbDevice;
+                        var usbDevice = e.ClickedItem.Tag as RedirectionManager.UsbDevice;
                         // Top-level device entries are those with no category. A category header
                         // has no Tag and ends in the error branch.
-                        if (idev != null && _usbManager != null)
+                        if (usbDevice != null && _usbManager != null)
                         {
-                            if (idev.ConnectionStatus == RedirectionManager.UsbDeviceConnectionStatus.Connected)
+                            if (usbDevice.ConnectionStatus == RedirectionManager.UsbDeviceConnectionStatus.Connected)
                             {
-                                TraceModuleInstance.TraceError("D{0} was clicked, release it.", idev.DeviceId);
-                                _usbManager.ReleaseDevice(idev);
+                                TraceModuleInstance.TraceError("D{0} was clicked, release it.", usbDevice.DeviceId);
+                                _usbManager.ReleaseDevice(usbDevice);
                             }
                             else
                             {
-                                TraceModuleInstance.TraceError("D{0} was clicked, connect it.", idev.DeviceId);
-                                _usbManager.AttachDevice(idev);
+                                TraceModuleInstance.TraceError("D{0} was clicked, connect it.", usbDevice.DeviceId);
+                                _usbManager.AttachDevice(usbDevice);
                             }
                         }
                         else

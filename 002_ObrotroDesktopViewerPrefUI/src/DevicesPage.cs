@@ -37,7 +37,7 @@ namespace Obrotro.DesktopViewer.PrefUI
       usbManager = manager;
       InitializeComponent();
       // Under desktop lock the help link is hidden, so it cannot open a browser.
-      if (new DesktopLockConfigHelper.DesktopLockConfigHelper().IsDesktopLockEnabled(out var desktopLockConfigPath, IntPtr.Zero))
+      if (new DesktopLockConfigHelper.DesktopLockConfigHelper().IsDesktopLockEnabled(out _, IntPtr.Zero))
       {
         linkLabel_LearnMore.Visible = false;
       }
@@ -97,8 +97,8 @@ namespace Obrotro.DesktopViewer.PrefUI
       headerLabel_RedirectionStatus.Margin = new Padding((int)Math.Floor(3f*CustomScale));
       headerLabel_RedirectionStatus.Size = new Size((int)Math.Floor(134f*CustomScale), (int)Math.Floor(44f*CustomScale));
 
-      headerLabel_VirutalChannel.Margin = new Padding((int)Math.Floor(3f*CustomScale));
-      headerLabel_VirutalChannel.Size = new Size((int)Math.Floor(152f*CustomScale), (int)Math.Floor(44f*CustomScale));
+      headerLabel_VirtualChannel.Margin = new Padding((int)Math.Floor(3f*CustomScale));
+      headerLabel_VirtualChannel.Size = new Size((int)Math.Floor(152f*CustomScale), (int)Math.Floor(44f*CustomScale));
 
       flowLayoutPanel_Body.Margin = new Padding((int)Math.Floor(3f*CustomScale),0,(int)Math.Floor(3f*CustomScale), (int)Math.Floor(5f*CustomScale));
       flowLayoutPanel_Body.Size = new Size((int)Math.Floor(734f*CustomScale), (int)Math.Floor(243f*CustomScale));
@@ -132,7 +132,7 @@ namespace Obrotro.DesktopViewer.PrefUI
     private void RemoveDeviceItem(object sender, EventArgs e)
     {
       var item = sender as DevicesItem;
-      TraceModule<MyTraceModuleInstaller>.TraceInformation("Removing device: {0}", new object[] {item.usbDevice.DeviceId});
+      TraceModule<MyTraceModuleInstaller>.TraceInformation("Removing device: {0}", item.usbDevice.DeviceId);
       flowLayoutPanel_Body.Controls.Remove(item);
       item.Dispose();
     }
@@ -204,7 +204,7 @@ namespace Obrotro.DesktopViewer.PrefUI
       {
         // Failure to launch is reported to the user instead of escaping the click handler.
         MessageBox.Show(exception.Message, BrandingHelperUI.BrandingHelperUI.BrandName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-        TraceModule<MyTraceModuleInstaller>.TraceInformation("Exception: {0}", new object[] {exception.Message});
+        TraceModule<MyTraceModuleInstaller>.TraceInformation("Exception: {0}", exception.Message);
       }
       }
     }

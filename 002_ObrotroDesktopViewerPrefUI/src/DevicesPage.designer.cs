@@ -17,7 +17,7 @@ namespace Obrotro.DesktopViewer.PrefUI
     private Label headerLabel_Device;
     private Label headerLabel_CurrentConnection;
     private Label headerLabel_RedirectionStatus;
-    private Label headerLabel_VirutalChannel;
+    private Label headerLabel_VirtualChannel;
     private FlowLayoutPanel flowLayoutPanel_container;
     private FlowLayoutPanel flowLayoutPanel_row1;
     private FlowLayoutPanel flowLayoutPanel_row2;
@@ -57,7 +57,7 @@ namespace Obrotro.DesktopViewer.PrefUI
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DevicesPage));
       this.label_Description = new System.Windows.Forms.Label();
       this.tableLayoutPanel_Header = new System.Windows.Forms.TableLayoutPanel();
-      this.headerLabel_VirutalChannel = new System.Windows.Forms.Label();
+      this.headerLabel_VirtualChannel = new System.Windows.Forms.Label();
       this.headerLabel_RedirectionStatus = new System.Windows.Forms.Label();
       this.headerLabel_CurrentConnection = new System.Windows.Forms.Label();
       this.headerLabel_Device = new System.Windows.Forms.Label();
@@ -89,7 +89,7 @@ namespace Obrotro.DesktopViewer.PrefUI
       // 
       resources.ApplyResources(this.tableLayoutPanel_Header, "tableLayoutPanel_Header");
       this.tableLayoutPanel_Header.AccessibleRole = System.Windows.Forms.AccessibleRole.RowHeader;
-      this.tableLayoutPanel_Header.Controls.Add(this.headerLabel_VirutalChannel, 3, 0);
+      this.tableLayoutPanel_Header.Controls.Add(this.headerLabel_VirtualChannel, 3, 0);
       this.tableLayoutPanel_Header.Controls.Add(this.headerLabel_RedirectionStatus, 2, 0);
       this.tableLayoutPanel_Header.Controls.Add(this.headerLabel_CurrentConnection, 1, 0);
       this.tableLayoutPanel_Header.Controls.Add(this.headerLabel_Device, 0, 0);
@@ -97,12 +97,12 @@ namespace Obrotro.DesktopViewer.PrefUI
       this.tableLayoutPanel_Header.GrowStyle = System.Windows.Forms.TableLayoutPanelGrowStyle.FixedSize;
       this.tableLayoutPanel_Header.Name = "tableLayoutPanel_Header";
       // 
-      // headerLabel_VirutalChannel
+      // headerLabel_VirtualChannel
       // 
-      this.headerLabel_VirutalChannel.AccessibleRole = System.Windows.Forms.AccessibleRole.ColumnHeader;
-      this.headerLabel_VirutalChannel.ForeColor = System.Drawing.SystemColors.ControlText;
-      resources.ApplyResources(this.headerLabel_VirutalChannel, "headerLabel_VirutalChannel");
-      this.headerLabel_VirutalChannel.Name = "headerLabel_VirutalChannel";
+      this.headerLabel_VirtualChannel.AccessibleRole = System.Windows.Forms.AccessibleRole.ColumnHeader;
+      this.headerLabel_VirtualChannel.ForeColor = System.Drawing.SystemColors.ControlText;
+      resources.ApplyResources(this.headerLabel_VirtualChannel, "headerLabel_VirtualChannel");
+      this.headerLabel_VirtualChannel.Name = "headerLabel_VirtualChannel";
       // 
       // headerLabel_RedirectionStatus
       // 

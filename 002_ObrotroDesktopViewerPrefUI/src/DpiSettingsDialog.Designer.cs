@@ -23,41 +23,41 @@ namespace Obrotro.DesktopViewer.PrefUI
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.label1 = new System.Windows.Forms.Label();
-			this.comboBox1 = new System.Windows.Forms.ComboBox();
+			this.label_Dpi = new System.Windows.Forms.Label();
+			this.comboBox_Dpi = new System.Windows.Forms.ComboBox();
 			this.flowLayoutPanel_container = new System.Windows.Forms.FlowLayoutPanel();
 			this.flowLayoutPanel_container.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// label1
+			// label_Dpi
 			// 
-			this.label1.AutoSize = true;
-			this.label1.BackColor = System.Drawing.SystemColors.Control;
-			this.label1.ForeColor = System.Drawing.SystemColors.ControlText;
-			this.label1.Location = new System.Drawing.Point(3, 3);
-			this.label1.Margin = new System.Windows.Forms.Padding(3);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(28, 15);
-			this.label1.TabIndex = 0;
-			this.label1.Text = "DPI:";
+			this.label_Dpi.AutoSize = true;
+			this.label_Dpi.BackColor = System.Drawing.SystemColors.Control;
+			this.label_Dpi.ForeColor = System.Drawing.SystemColors.ControlText;
+			this.label_Dpi.Location = new System.Drawing.Point(3, 3);
+			this.label_Dpi.Margin = new System.Windows.Forms.Padding(3);
+			this.label_Dpi.Name = "label_Dpi";
+			this.label_Dpi.Size = new System.Drawing.Size(28, 15);
+			this.label_Dpi.TabIndex = 0;
+			this.label_Dpi.Text = "DPI:";
 			// 
-			// comboBox1
+			// comboBox_Dpi
 			// 
-			this.comboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox1.FormattingEnabled = true;
-			this.comboBox1.Location = new System.Drawing.Point(34, 0);
-			this.comboBox1.Margin = new System.Windows.Forms.Padding(0);
-			this.comboBox1.Name = "comboBox1";
-			this.comboBox1.Size = new System.Drawing.Size(48, 23);
-			this.comboBox1.TabIndex = 4;
-			this.comboBox1.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+			this.comboBox_Dpi.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox_Dpi.FormattingEnabled = true;
+			this.comboBox_Dpi.Location = new System.Drawing.Point(34, 0);
+			this.comboBox_Dpi.Margin = new System.Windows.Forms.Padding(0);
+			this.comboBox_Dpi.Name = "comboBox_Dpi";
+			this.comboBox_Dpi.Size = new System.Drawing.Size(48, 23);
+			this.comboBox_Dpi.TabIndex = 4;
+			this.comboBox_Dpi.SelectedIndexChanged += new System.EventHandler(this.comboBox_Dpi_SelectedIndexChanged);
 			// 
 			// flowLayoutPanel_container
 			// 
 			this.flowLayoutPanel_container.AutoSize = true;
 			this.flowLayoutPanel_container.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-			this.flowLayoutPanel_container.Controls.Add(this.label1);
-			this.flowLayoutPanel_container.Controls.Add(this.comboBox1);
+			this.flowLayoutPanel_container.Controls.Add(this.label_Dpi);
+			this.flowLayoutPanel_container.Controls.Add(this.comboBox_Dpi);
 			this.flowLayoutPanel_container.Location = new System.Drawing.Point(0, 0);
 			this.flowLayoutPanel_container.Margin = new System.Windows.Forms.Padding(0);
 			this.flowLayoutPanel_container.Name = "flowLayoutPanel_container";

@@ -221,7 +221,7 @@ namespace Obrotro.DesktopViewer.PrefUI
         private void UpdateSplitState()
         {
             ArtificialMonitor artificialMonitor;
-            // Find ArtifialMonitor containing the mouse location.
+            // Find ArtificialMonitor containing the mouse location.
             // If no layout available - trace and rethrow the exception.
             try
             {
@@ -456,32 +456,32 @@ namespace Obrotro.DesktopViewer.PrefUI
         {
             int n = splitLines.Count();
             int i = 0;
-            int j = i + 1;
+            int j;
 
             var mergedLines = new List<SplitLine>();
-            var temp = splitLines.ToList();
-            temp.Sort();
+            var sortedLines = splitLines.ToList();
+            sortedLines.Sort();
             
             while (i < n)
             {
-                PointF p1 = temp[i].Point1;
-                PointF p2 = temp[i].Point2;
+                PointF p1 = sortedLines[i].Point1;
+                PointF p2 = sortedLines[i].Point2;
 
                 j = i + 1;
 
                 if (orientation == Orientation.Horizontal)
                 {
-                    while (j < n && temp[j].Point1.X <= p2.X)
+                    while (j < n && sortedLines[j].Point1.X <= p2.X)
                     {
-                        p2 = (temp[j].Point2.X > p2.X) ? temp[j].Point2 : p2;
+                        p2 = (sortedLines[j].Point2.X > p2.X) ? sortedLines[j].Point2 : p2;
                         ++j;
                     }
                 }
                 else if (orientation == Orientation.Vertical)
                 {
-                    while (j < n && temp[j].Point1.Y <= p2.Y)
+                    while (j < n && sortedLines[j].Point1.Y <= p2.Y)
                     {
-                        p2 = (temp[j].Point2.Y > p2.Y) ? temp[j].Point2 : p2;
+                        p2 = (sortedLines[j].Point2.Y > p2.Y) ? sortedLines[j].Point2 : p2;
                         ++j;
                     }
                 }

@@ -24,7 +24,7 @@ internal partial class FileAccessPage : PreferencesPage
     private readonly uint _CcmSessionId;
     #endregion
 
-    #region Instance Contructors
+    #region Instance Constructors
     /// <summary>
     /// The session id picks which session's local drive setting is read and written.
     /// </summary>
@@ -89,7 +89,7 @@ internal partial class FileAccessPage : PreferencesPage
     internal override void SaveSettings()
     {
         using var perfScope = Log.TraceEntryExit();
-        if (_SecuritySettings.AllowPerisit)
+        if (_SecuritySettings.AllowPersist)
         {
             // Where persisting is allowed and policy is editable, Remember is forced on, which
             // also counts as a change to save.

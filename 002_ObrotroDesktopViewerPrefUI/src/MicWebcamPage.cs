@@ -53,7 +53,7 @@ internal class MicWebcamPage : PreferencesPage
     {
         if (_SecuritySettings.Enabled && _NeedsSaving)
         {
-            _SecuritySettings.Remember = _SecuritySettings.AllowPerisit;
+            _SecuritySettings.Remember = _SecuritySettings.AllowPersist;
             CcmSdk.SetSecuritySettings(_CcmSessionId, CCMSecurityOption.AudioAccess, _SecuritySettings.GetAbsoluteValue());
             _NeedsSaving = false;
         }

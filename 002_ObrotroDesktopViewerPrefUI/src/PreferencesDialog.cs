@@ -201,7 +201,7 @@ public partial class PreferencesDialog : Form
 			// than ending the process from this thread.
 			try
 			{
-				string sesionName;
+				string sessionName;
 
 				// For some reason using 0 as the session ID doesn't work here - it must be explicit
 				if (string.IsNullOrWhiteSpace(_SessionName))
@@ -209,25 +209,25 @@ public partial class PreferencesDialog : Form
 					CcmSdk.GetIcaProfileString(
 						_CcmSessionId,
 						CCMIcaProfileStringOption.ApplicationServersSection_ServerName,
-						out sesionName
+						out sessionName
 					);
 
 					TraceModule<MyTraceModuleInstaller>.TraceInformation(
 						"    CCMGetIcaProfileString result: [ApplicationServersSection_ServerName = {0}]",
-						sesionName
+						sessionName
 					);
 				}
 				else
 				{
-					sesionName = _SessionName;
+					sessionName = _SessionName;
 				}
 
 				TraceModule<MyTraceModuleInstaller>.TraceInformation(
 					"    Using SessionName = {0}",
-					sesionName
+					sessionName
 				);
 
-				_PerDesktopSettings = new PerDesktopSettings(sesionName);
+				_PerDesktopSettings = new PerDesktopSettings(sessionName);
 			}
 			catch (Exception ex)
 			{
@@ -259,12 +259,12 @@ public partial class PreferencesDialog : Form
 
 				if (_Manager_Usb.IsActive())
 				{
-					var Udevs = _Manager_Usb.ListDevices();
-					string count = Udevs == null ? "null" : $"{Udevs.Length}";
+					var usbDevices = _Manager_Usb.ListDevices();
+					string count = usbDevices == null ? "null" : $"{usbDevices.Length}";
 					TraceModule<MyTraceModuleInstaller>.TraceInformation("Number of devices = {0}", count);
 					// The Devices tab appears only when the active manager lists at least one
 					// device. A null or empty list leaves it hidden.
-					if (Udevs != null && Udevs.Length > 0)
+					if (usbDevices != null && usbDevices.Length > 0)
 					{
 						TraceModule<MyTraceModuleInstaller>.TraceInformation("Adding 'Devices' tab");
 

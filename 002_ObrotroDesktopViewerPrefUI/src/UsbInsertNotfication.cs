@@ -8,7 +8,7 @@ namespace Obrotro.DesktopViewer.PrefUI
     using Obrotro.RedirectionManager;
 
     /// <summary>
-    /// Class adding tooltip notification to support UsbInsertDialot dialog
+    /// Class adding tooltip notification to support UsbInsertDialog dialog
     /// </summary>
     public class UsbInsertNotfication : System.Windows.Forms.Form, IUsbInsertNotification, IDisposable
     {
@@ -21,7 +21,7 @@ namespace Obrotro.DesktopViewer.PrefUI
         private bool disposed = false;
         private UsbManager usbManager = null;
         private uint sessionID = 0;
-        private UsbInsertDialog uid = null;
+        private UsbInsertDialog insertDialog = null;
         private bool _IsDesktopViewerProcess = false;
 
         private bool notificationPresent = false;
@@ -155,7 +155,7 @@ namespace Obrotro.DesktopViewer.PrefUI
         }
 
         /// <summary>
-        /// Used internally as a thread delegate for showning the dialog
+        /// Used internally as a thread delegate for showing the dialog
         /// </summary>
         /// <param name="data">true, if the dialog is be shown</param>
         ///
@@ -163,10 +163,10 @@ namespace Obrotro.DesktopViewer.PrefUI
         public void ShowInsertDialog(Object data)
         {
             // The data must be a boxed bool, because the cast throws for any other type.
-            bool a_shouldShow = (bool)data;
+            bool shouldShow = (bool)data;
             using (TraceModule<MyTraceModuleInstaller>.TraceEntryExit())
             {
-                TraceModule<MyTraceModuleInstaller>.TraceInformation("Clicked: {0}", a_shouldShow);
+                TraceModule<MyTraceModuleInstaller>.TraceInformation("Clicked: {0}", shouldShow);
 
                 // The lock is held for the whole dialog, so Dispose and ShowInsertNotification
                 // wait here while the user is choosing devices.
@@ -180,20 +180,20 @@ namespace Obrotro.DesktopViewer.PrefUI
 
                     if (devices != null && devices.Length > 0)
                     {
-                        if (a_shouldShow)
+                        if (shouldShow)
                         {
-                            if (uid == null)
+                            if (insertDialog == null)
                             {
                                 // Create the dialog
-                                uid = new UsbInsertDialog();
+                                insertDialog = new UsbInsertDialog();
 
                                 // Let the user decide which devices to insert
-                                devices = uid.ShowInsertDialog(devices, usbManager.Parent);
+                                devices = insertDialog.ShowInsertDialog(devices, usbManager.Parent);
                             }
                             else
                             {
                                 // UsbInsert dialog is already present
-                                if (uid.Visible)
+                                if (insertDialog.Visible)
                                 {
                                     // DA-79141 - Skip asking for notification if its already present. DA-78966 as well.
                                     return;
@@ -217,7 +217,7 @@ namespace Obrotro.DesktopViewer.PrefUI
 
                         // Clearing these means the next notification starts with only newly
                         // inserted devices.
-                        uid = null;
+                        insertDialog = null;
                         devices = null;
                     }
                 }
@@ -231,10 +231,10 @@ namespace Obrotro.DesktopViewer.PrefUI
             }
         }
         /// <summary>
-        /// Called when the toaster is dismissed - this method shows/hides the dialot
+        /// Called when the toaster is dismissed - this method shows/hides the dialog
         /// </summary>
         /// <param name="handle">Handle of the notification window.</param>
-        /// <param name="clicked">Whether or not the notifcation was clicked.</param>
+        /// <param name="clicked">Whether or not the notification was clicked.</param>
         ///
         public static void OnNotificationClick(IntPtr handle, bool clicked)
         {
@@ -274,7 +274,7 @@ namespace Obrotro.DesktopViewer.PrefUI
         }
 
         /// <summary>
-        /// Shows the toast for media insertion notificiation (if it is available/appropriate to do so)
+        /// Shows the toast for media insertion notification (if it is available/appropriate to do so)
         /// </summary>
         /// <returns>true, if notification has been shown; false, otherwise</returns>
         public bool ShowInsertNotification()
@@ -290,7 +290,7 @@ namespace Obrotro.DesktopViewer.PrefUI
                     {
                         // Devices that are still pending stay first and new inserts are appended. For
                         // example, 2 pending and 3 new give 5, with the new ones at indices 2 to 4.
-                        int oldLen = 0, newLen = 0, totLen = 0;
+                        int oldLen = 0, newLen = 0, totLen;
 
                         if (devices != null && devices.Length > 0)
                         {
@@ -324,7 +324,6 @@ namespace Obrotro.DesktopViewer.PrefUI
                             }
 
 
-                            devices = null;
                             devices = tmpDevices;
                         }
                     }
