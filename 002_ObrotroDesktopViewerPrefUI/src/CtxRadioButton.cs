@@ -34,7 +34,7 @@ public class CtxRadioButton : RadioButton
     {
         // Handle forces the window handle to be created during construction so its DPI can be
         // read; 96 DPI gives a scale of 1, 144 DPI gives 1.5.
-        _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / 96;
+        _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / DpiConstants.DEFAULT_DPI_96;
     }
 
     /// <summary>
@@ -120,7 +120,7 @@ public class CtxRadioButton : RadioButton
         // Re-reads the window's DPI on every size request, so a PerformCustomScale value lasts
         // only until the next layout pass. Reading Handle here creates the window handle if it
         // does not exist yet.
-        _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / 96;
+        _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / DpiConstants.DEFAULT_DPI_96;
 
         // Get the size of the radio button
         Size checkBoxSize = new((int)((_CheckBorderSize + _PaddingBetweenCheckAndText) * _CustomScale), (int)(_CheckBorderSize * _CustomScale));

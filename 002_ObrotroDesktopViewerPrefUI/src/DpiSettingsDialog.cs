@@ -34,9 +34,9 @@ namespace Obrotro.DesktopViewer.PrefUI
 
 			// The old scale is the design DPI over 96. For example, 96 gives 1.0, and a window at
 			// 144 DPI gives a new scale of 1.5.
-			float oldScale = this.CurrentAutoScaleDimensions.Width / 96f;
+			float oldScale = this.CurrentAutoScaleDimensions.Width / DpiConstants.DEFAULT_DPI_96;
 			// Reading Handle forces the window handle to be created here in the constructor.
-			float newDpi = NativeMethods.GetDpiForWindow(this.Handle) / 96f;
+			float newDpi = NativeMethods.GetDpiForWindow(this.Handle) / (float)DpiConstants.DEFAULT_DPI_96;
 
 			PerformCustomScale(newDpi, oldScale);
 		}

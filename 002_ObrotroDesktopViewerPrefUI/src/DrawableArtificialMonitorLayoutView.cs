@@ -32,9 +32,9 @@ namespace Obrotro.DesktopViewer.PrefUI
             InitializeComponent();
             SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
 
-            _InitialCustomScale = CurrentAutoScaleDimensions.Width / 96;
+            _InitialCustomScale = CurrentAutoScaleDimensions.Width / DpiConstants.DEFAULT_DPI_96;
             // The scale is relative to 96 DPI, so a window at 144 DPI gives 1.5.
-            _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / 96;
+            _CustomScale = (float)NativeMethods.GetDpiForWindow(Handle) / DpiConstants.DEFAULT_DPI_96;
             PerformCustomScale(_CustomScale, _InitialCustomScale);
         }
 

@@ -1,9 +1,10 @@
 using System.ComponentModel;
 using Obrotro.Diagnostics.Tracing;
+using Obrotro.Utilities;
 
 namespace Obrotro.DesktopViewer.PrefUI;
 
-[TraceModule("IcaClient_DesktopViewer_PrefUI_Lib", "596EDEC0-5BD7-474D-877A-D3FCA751399C", "7777E8D4-E638-4E92-92EA-E708F28128F2")]
+[TraceModule("IcaClient_DesktopViewer_PrefUI_Lib", "596EDEC0-5BD7-474D-877A-D3FCA751399C", AolProviders.PrefUI_Lib)]
 internal sealed class MyTraceModuleInstaller : TraceModuleInstaller
 {
     public MyTraceModuleInstaller()

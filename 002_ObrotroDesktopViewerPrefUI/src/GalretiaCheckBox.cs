@@ -21,7 +21,7 @@ public class GalretiaCheckBox : CheckBox
         // Reading Handle creates the window here so its DPI can be queried; 144 DPI gives a scale
         // of 1.5.
         _CustomScale =
-            GetDpiForWindow(Handle) / 96F;
+            GetDpiForWindow(Handle) / (float)DpiConstants.DEFAULT_DPI_96;
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ public class GalretiaCheckBox : CheckBox
     {
         // Recomputes the scale from the window DPI, replacing any value set by PerformCustomScale.
         _CustomScale =
-            GetDpiForWindow(Handle) / 96F;
+            GetDpiForWindow(Handle) / (float)DpiConstants.DEFAULT_DPI_96;
 
         Size checkSize = new(
             (int)((_CheckBorderSize + _PaddingBetweenCheckAndText) * _CustomScale),

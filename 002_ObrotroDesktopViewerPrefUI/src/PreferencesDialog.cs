@@ -122,8 +122,8 @@ public partial class PreferencesDialog : Form
 		// Both scales are DPI / 96, so 144 DPI gives 1.5. The initial scale comes from the
 		// autoscale dimensions the form was laid out with, and the current one from the window's
 		// monitor. Reading Handle here creates the window handle.
-		_InitialCustomScale = this.CurrentAutoScaleDimensions.Width / 96f;
-		_CustomScale = NativeMethods.GetDpiForWindow(this.Handle) / 96f;
+		_InitialCustomScale = this.CurrentAutoScaleDimensions.Width / DpiConstants.DEFAULT_DPI_96;
+		_CustomScale = NativeMethods.GetDpiForWindow(this.Handle) / (float)DpiConstants.DEFAULT_DPI_96;
 
 		TraceModule<MyTraceModuleInstaller>.TraceInformation("DPI: [InitialScale: {0}, CurrentScale: {1}]", _InitialCustomScale, _CustomScale);
 
@@ -598,7 +598,7 @@ public partial class PreferencesDialog : Form
 		);
 
 		// Set the dimensions for a custom scale
-		_CustomScale = newDpi / 96f;
+		_CustomScale = newDpi / (float)DpiConstants.DEFAULT_DPI_96;
 		TraceModule<MyTraceModuleInstaller>.TraceInformation("DPI: [InitialScale: {0}, CurrentScale: {1}]", _InitialCustomScale, _CustomScale);
 
 		// Don't re-size this window while the user is still re-sizing/moving it - 
