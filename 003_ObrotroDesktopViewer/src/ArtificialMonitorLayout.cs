@@ -25,7 +25,7 @@ namespace Obrotro.DesktopViewer
     public class ArtificialMonitorLayout
     {
         public static readonly ArtificialMonitorLayout OneMonitor =
-            new ArtificialMonitorLayout(new[] { new ArtificialMonitor(new RectangleF(0, 0, 1, 1), 96) }, 0, false);
+            new ArtificialMonitorLayout(new[] { new ArtificialMonitor(new RectangleF(0, 0, 1, 1), Native.DpiConstants.DEFAULT_DPI_96) }, 0, false);
 
         public ArtificialMonitorLayout(ArtificialMonitor[] artificialMonitors, int primaryMonitor, bool setLayout)
         {

@@ -118,7 +118,7 @@ namespace Obrotro.DesktopViewer
                 }
 
                 this.gripBar.Activated += GiantToolBar_Activated;
-                this.gripBar.Deactivate += GaintToolBar_Deactivate;
+                this.gripBar.Deactivate += GiantToolBar_Deactivate;
                 // The owner chain runs from the parent to the tag to the toolbar, so the tag stays
                 // above the session window and the toolbar stays above the tag.
                 this.gripBar.Owner = this.parentDisplay;
@@ -295,8 +295,8 @@ namespace Obrotro.DesktopViewer
                 // _CustomScale is the window's actual DPI divided by 96. For example, 144 DPI
                 // gives a scale of 1.5. Reading Handle here forces the window handle to be
                 // created.
-                this._InitialCustomScale = this.CurrentAutoScaleDimensions.Width / 96f;
-                this._CustomScale = NativeMethods.GetDpiForWindow(this.Handle) / 96f;
+                this._InitialCustomScale = this.CurrentAutoScaleDimensions.Width / DpiConstants.DEFAULT_DPI_96;
+                this._CustomScale = NativeMethods.GetDpiForWindow(this.Handle) / (float)DpiConstants.DEFAULT_DPI_96;
                 TraceInformation("DPI: [InitialScale: {0}, CurrentScale: {1}]", this._InitialCustomScale, this._CustomScale);
             }
         }
@@ -422,7 +422,7 @@ namespace Obrotro.DesktopViewer
 
             button.ButtonClick += delegate
             {
-                TraceInformation("CommonToolbar: CommonToolbar: Connection Detsils ButtonClick delegate.");
+                TraceInformation("CommonToolbar: CommonToolbar: Connection Details ButtonClick delegate.");
                 OnConnectionDetailsButtonClicked();
             };
             button.MouseEnter += giantToolbar_MouseEnter;
@@ -1134,7 +1134,7 @@ namespace Obrotro.DesktopViewer
             IsActiveWindow = true;
         }
 
-        internal void GaintToolBar_Deactivate(object sender, EventArgs e)
+        internal void GiantToolBar_Deactivate(object sender, EventArgs e)
         {
             IsActiveWindow = false;
         }
@@ -1887,7 +1887,7 @@ namespace Obrotro.DesktopViewer
 
                 TraceInformation("Suggested position and size rectangle: {0}", suggestedWindowRect);
 
-                this._CustomScale = dpi / 96.0f;
+                this._CustomScale = dpi / (float)DpiConstants.DEFAULT_DPI_96;
                 TraceInformation("CustomScale: {0}", this._CustomScale);
 
                 this._CustomScaleNewWindowSize = new Rectangle(
@@ -1919,7 +1919,7 @@ namespace Obrotro.DesktopViewer
             this._SizeOrMoveInProgress = true;
             // The DPI at the start of the drag is captured so the exit handler can tell whether
             // the window has crossed to a monitor with a different DPI.
-            this._CustomScaleBeforeSizeMove = NativeMethods.GetDpiForWindow(this.Handle) / 96.0f;
+            this._CustomScaleBeforeSizeMove = NativeMethods.GetDpiForWindow(this.Handle) / (float)DpiConstants.DEFAULT_DPI_96;
         }
 
         private void HandleWmExitSizeMove(ref Message m)
@@ -2094,7 +2094,7 @@ namespace Obrotro.DesktopViewer
             this.ShowInTaskbar = false;
             this.TransparencyKey = System.Drawing.Color.FromArgb(0, 0, 42);
             this.Activated += new System.EventHandler(this.GiantToolBar_Activated);
-            this.Deactivate += new System.EventHandler(this.GaintToolBar_Deactivate);
+            this.Deactivate += new System.EventHandler(this.GiantToolBar_Deactivate);
             this.MouseEnter += new System.EventHandler(this.MouseEnterHandler);
             this.MouseLeave += new System.EventHandler(this.MouseLeaveHandler);
             this.ResumeLayout(false);

@@ -16,7 +16,7 @@ using static Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>;
 
 internal class CommonToolbarTag : Form
 {
-	private const short gripBarLenth = 116;
+	private const short gripBarLength = 116;
 
 	private const short gripBarHeight = 16;
 
@@ -59,7 +59,7 @@ internal class CommonToolbarTag : Form
 
 		// The scale starts from the window's current DPI, so a monitor above 96 DPI scales
 		// correctly before any DPI change message arrives.
-		_CustomScale = NativeMethods.GetDpiForWindow(Handle) / 96f;
+		_CustomScale = NativeMethods.GetDpiForWindow(Handle) / (float)DpiConstants.DEFAULT_DPI_96;
 		TraceInformation("DPI: [CurrentScale: {0}]", _CustomScale);
 	}
 
@@ -131,7 +131,7 @@ internal class CommonToolbarTag : Form
 			TraceInformation("    Size after scaling = {0}", Size);
 		}
 
-		// The width uses 118 rather than gripBarLenth so that it matches the designer size. At a
+		// The width uses 118 rather than gripBarLength so that it matches the designer size. At a
 		// scale of 1.25 this gives 147 x 20.
 		gripBarImage.Size = new Size((int)Math.Floor(118f * _CustomScale), (int)Math.Floor(gripBarHeight * _CustomScale));
 
@@ -217,7 +217,7 @@ internal class CommonToolbarTag : Form
 	private void PositionBar(Edge edge, Point p)
 	{
 		if (edge == null) return;
-		var l = default(Point);
+		var tagLocation = default(Point);
 		// Adding the grab offset back gives the raw cursor position, so the target screen is
 		// chosen from where the pointer is rather than from the tag's corner.
 		var adjustedP = new Point(p.X + GripGrabOffsetX, p.Y);
@@ -232,18 +232,18 @@ internal class CommonToolbarTag : Form
 				// The tag's X is clamped so that it stays within the display's inner top edge. The
 				// toolbar is then moved only as far as needed to keep the tag within the toolbar's
 				// span.
-				l.X = Math.Min(Math.Max(p.X, innerTop.Origin.X), innerTop.Origin.X + innerTop.Length - base.Width);
-				l.Y = edge.Origin.Y;
+				tagLocation.X = Math.Min(Math.Max(p.X, innerTop.Origin.X), innerTop.Origin.X + innerTop.Length - base.Width);
+				tagLocation.Y = edge.Origin.Y;
 
-				Point p2 = ParentToolbar.ToolbarCenteredPosition();
-				if (l.X < p2.X)
+				Point toolbarLocation = ParentToolbar.ToolbarCenteredPosition();
+				if (tagLocation.X < toolbarLocation.X)
 				{
-					p2.X = l.X;
-				} else if (l.X + base.Width > p2.X + edge.Length)
+					toolbarLocation.X = tagLocation.X;
+				} else if (tagLocation.X + base.Width > toolbarLocation.X + edge.Length)
 				{
-					p2.X = l.X + base.Width - edge.Length;
+					toolbarLocation.X = tagLocation.X + base.Width - edge.Length;
 				}
-				ParentToolbar.Location = p2;
+				ParentToolbar.Location = toolbarLocation;
 			}
 		}
 
@@ -254,30 +254,30 @@ internal class CommonToolbarTag : Form
 			// of the screen, the mouse lose the y position slightly out the screen bounds and this will result in a
 			// existing screen to be return and not what we expect
 			var screen = ParentToolbar.ScreenFromTopLeftPoint(adjustedP);
-			var t = GetScreenEdge(screen);
-			if (t != null)
+			var screenTopEdge = GetScreenEdge(screen);
+			if (screenTopEdge != null)
 			{
 				// This uses the same clamping as windowed mode, but against the top edge of the
 				// target screen rather than the window.
-				l.X = Math.Min(Math.Max(p.X, t.Origin.X), t.Origin.X + t.Length - base.Width);
-				l.Y = edge.Origin.Y;
+				tagLocation.X = Math.Min(Math.Max(p.X, screenTopEdge.Origin.X), screenTopEdge.Origin.X + screenTopEdge.Length - base.Width);
+				tagLocation.Y = edge.Origin.Y;
 
-				Point p2 = ParentToolbar.ToolbarCenteredPosition(screen);
-				if (l.X < p2.X)
+				Point toolbarLocation = ParentToolbar.ToolbarCenteredPosition(screen);
+				if (tagLocation.X < toolbarLocation.X)
 				{
-					p2.X = l.X;
+					toolbarLocation.X = tagLocation.X;
 				}
-				else if (l.X + base.Width > p2.X + edge.Length)
+				else if (tagLocation.X + base.Width > toolbarLocation.X + edge.Length)
 				{
-					p2.X = l.X + base.Width - edge.Length;
+					toolbarLocation.X = tagLocation.X + base.Width - edge.Length;
 				}
-				ParentToolbar.Location = p2;
+				ParentToolbar.Location = toolbarLocation;
 			}
 		}
 
-		if (Location != l)
+		if (Location != tagLocation)
 		{
-			Location = l;
+			Location = tagLocation;
 		}
 
 		SetRelativeLocationToParent();
@@ -285,35 +285,35 @@ internal class CommonToolbarTag : Form
 
 	private void Grip_MouseMove(object sender, MouseEventArgs e)
 	{
-		var oldp = e.Location;
-		var newp = base.PointToScreen(oldp);
+		var clientPoint = e.Location;
+		var screenPoint = base.PointToScreen(clientPoint);
 		// This only counts as a move once the cursor's X differs from the X where the grip was
 		// pressed, so a plain click does not count as dragging.
-		if ((oldp.X != GripGrabOffsetX) && dragging)
+		if ((clientPoint.X != GripGrabOffsetX) && dragging)
 		{
 			MovedWhilstDragging = true;
 		}
 		if (dragging)
 		{
-			Point pp = WindowedMode ? ParentToolbar.parentDisplay.Location : ParentToolbar.ToolBarScreen?.Bounds.Location ?? Point.Empty;
+			Point parentOrigin = WindowedMode ? ParentToolbar.parentDisplay.Location : ParentToolbar.ToolBarScreen?.Bounds.Location ?? Point.Empty;
 			if (WindowedMode)
 			{
 				// Calculate location of tool bar relative to parent.
-				WindowedRelativeXToParent = newp.X - oldp.X - pp.X;
-				WindowedRelativeYToParent = newp.Y - oldp.Y - pp.Y;
+				WindowedRelativeXToParent = screenPoint.X - clientPoint.X - parentOrigin.X;
+				WindowedRelativeYToParent = screenPoint.Y - clientPoint.Y - parentOrigin.Y;
 			}
             else
             {
 				// Calculate location of tool bar relative to parent.
-				FullscreenRelativeXToParent = newp.X - oldp.X - pp.X;
-				FullscreenRelativeYToParent = newp.Y - oldp.Y - pp.Y;
+				FullscreenRelativeXToParent = screenPoint.X - clientPoint.X - parentOrigin.X;
+				FullscreenRelativeYToParent = screenPoint.Y - clientPoint.Y - parentOrigin.Y;
 			}
 		}
 		// The grab offset is subtracted so that the tag's top-left corner follows the cursor
 		// without jumping to it.
-		newp.X -= GripGrabOffsetX;
-		newp.Y -= GripGrabOffsetY;
-		DragPoll(newp);
+		screenPoint.X -= GripGrabOffsetX;
+		screenPoint.Y -= GripGrabOffsetY;
+		DragPoll(screenPoint);
 	}
 
 	private void Grip_MouseDown(object sender, MouseEventArgs e)

@@ -1,4 +1,5 @@
 using Obrotro.Diagnostics.Tracing;
+using Obrotro.Utilities;
 
 namespace Obrotro.DesktopViewer
 {
@@ -11,7 +12,7 @@ namespace Obrotro.DesktopViewer
     )]
     [TraceModule( "IcaClient_DesktopViewer_Lib",
                   "2F4F8731-73A7-40eb-9C65-F181D6D1E38C",
-                  "BE18AFE0-6D78-4098-8D64-FC6FD91625C1"
+                  AolProviders.DesktopViewer_Lib
     )]
     internal sealed class MyTraceModuleInstaller : TraceModuleInstaller
     {

@@ -97,7 +97,7 @@ namespace Obrotro.DesktopViewer
             return _displayMode;
         }
 
-        public void setDispalyMode(DisplayMode data)
+        public void setDisplayMode(DisplayMode data)
         {
             // Only values strictly between UNKNOWN and COUNT are accepted.
             if ((data >= DisplayMode.COUNT) || (data <= DisplayMode.UNKNOWN))

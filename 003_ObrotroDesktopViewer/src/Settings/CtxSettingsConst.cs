@@ -11,8 +11,8 @@ namespace Settings {
         /// <summary>
         /// Flag keys as named in LaunchDarkly; they must match the remote keys exactly.
         /// </summary>
-        public const string CONFIG_MANAGER_FEARURE_FLAG_IN_LAUNCH_DARKLY = "rfwin21475cwaconfigmanagerenable";
-        public const string CONFIG_MANAGER_ADS_FEARURE_FLAG_IN_LAUNCH_DARKLY = "rfwin21665configmanageradsenabled";
+        public const string CONFIG_MANAGER_FEATURE_FLAG_IN_LAUNCH_DARKLY = "rfwin21475cwaconfigmanagerenable";
+        public const string CONFIG_MANAGER_ADS_FEATURE_FLAG_IN_LAUNCH_DARKLY = "rfwin21665configmanageradsenabled";
 
         // Registry and File Location Constants
         public const string CWARegistryLocationX64 = @"Software\Wow6432Node\Obrotro\Install\ICA Client";
@@ -25,7 +25,7 @@ namespace Settings {
 
         // Dazzle's registry locations
         public const string CWADazzleRegistryLocation = @"Obrotro\Dazzle";
-        public const string CWAPolicyComplaince = @"Policies\Obrotro\ICA Client\Compliance\Disable3rdPartyData";
+        public const string CWAPolicyCompliance = @"Policies\Obrotro\ICA Client\Compliance\Disable3rdPartyData";
 
         // CEIP registry locations
         public const string CEIPPolicyRegistry = @"Policies\Obrotro\ICA Client\CEIP";

@@ -3,7 +3,7 @@ using System;
 namespace Obrotro.DesktopViewer.Utilities
 {
     /// <summary>
-    ///  OSVersion is for getting the OS version to differenciate different versions of Windows
+    ///  OSVersion is for getting the OS version to differentiate different versions of Windows
     ///  OS.
     ///  Call Version() to get the version number first, pass the number to all other API i.e.
     ///  IsWindows8OrServer2012().
