@@ -213,8 +213,8 @@ namespace Obrotro.CDViewer
                 using (var ms = new System.IO.MemoryStream())
                 {
                     // write message to the pipe
-                    var deserializer = new DataContractSerializer(typeof(CmdLineParams));
-                    deserializer.WriteObject(ms, parameters);
+                    var serializer = new DataContractSerializer(typeof(CmdLineParams));
+                    serializer.WriteObject(ms, parameters);
                     // GetBuffer returns the whole internal buffer, which can be longer than the
                     // data, so the length comes from ms.Length.
                     client.Send(ms.GetBuffer(), (int)ms.Length);

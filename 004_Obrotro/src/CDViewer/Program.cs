@@ -63,9 +63,9 @@ namespace Obrotro.CDViewer
                 {
                     TraceModule.TraceInformation("Starting 'Always On Logging' tracing.");
                     AlwaysOnLogging.Start();
-                    AlwaysOnLogging.Enable(new Guid("8C2663EA-314A-48DC-A092-A0DFADBE7E92"));
-                    AlwaysOnLogging.Enable(new Guid("28F44065-782A-41DF-BCAC-1A197D986095"));
-                    AlwaysOnLogging.Enable(new Guid("BE18AFE0-6D78-4098-8D64-FC6FD91625C1"));
+                    AlwaysOnLogging.Enable(new Guid(AolProviders.CCM_ClientLibrary));
+                    AlwaysOnLogging.Enable(new Guid(AolProviders.DesktopViewer_App));
+                    AlwaysOnLogging.Enable(new Guid(AolProviders.DesktopViewer_Lib));
                     TraceModule.MultiTraceInfo("'Always On Logging' tracing started successfully.");
                 }
                 catch (Exception ex)
