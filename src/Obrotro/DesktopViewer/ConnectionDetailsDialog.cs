@@ -226,8 +226,8 @@ namespace Obrotro.DesktopViewer
 			// Only bits 1 and 4 of contributingMetrics are read here. A value of 5 shows both
 			// metrics, a value of 4 shows only bandwidth, and the round-trip time then reads
 			// "N/A".
-			bool hasRoundTripTime = ((metrics.contributingMetrics & 1u) != 0);
-			bool hasBandwidth = ((metrics.contributingMetrics & 4u) != 0);
+			bool hasRoundTripTime = ((metrics.contributingMetrics & (uint)ConnectionStrengthMetric.CONNECTION_STRENGTH_METRIC_ROUND_TRIP_TIME) != 0);
+			bool hasBandwidth = ((metrics.contributingMetrics & (uint)ConnectionStrengthMetric.CONNECTION_STRENGTH_METRIC_BANDWIDTH) != 0);
 			roundTripTimeValueLabel.Text = hasRoundTripTime ? metrics.roundTripTimeInMilliseconds.ToString() + " ms" : "N/A";
 			// Bits per second are divided by 1e6 and shown with up to two decimals in the current
 			// culture. For example, 12,345,678 becomes "12.35 Mb/s" and 5,000,000 becomes "5
@@ -327,8 +327,8 @@ _________________________________________
 			try
 			{
 				string strPath;
-				var num = SHGetKnownFolderPath(DownloadsFolder, 0, IntPtr.Zero, out strPath);
-				if (num == 0) // Return HRESULT of S_OK
+				var hresult = SHGetKnownFolderPath(DownloadsFolder, 0, IntPtr.Zero, out strPath);
+				if (hresult == 0) // Return HRESULT of S_OK
 				{
 					return strPath;
 				}

@@ -19,28 +19,28 @@ namespace Obrotro.DesktopViewer
             var bounds_bottomright = new Point(int.MinValue, int.MinValue);
 
             // Push the primary monitor to the front of the list
-            foreach (var i in Screen.AllScreens)
+            foreach (var screen in Screen.AllScreens)
             {
                 // The filter receives each screen's Bounds and decides whether it counts toward
                 // both the list and the bounding box.
-                if ((bool) monitorIncludeFn.DynamicInvoke(i.Bounds))
+                if ((bool) monitorIncludeFn.DynamicInvoke(screen.Bounds))
                 {
                     // Find the bounding box around all monitors
-                    bounds_topleft.X = Math.Min(i.Bounds.Left, bounds_topleft.X);
-                    bounds_topleft.Y = Math.Min(i.Bounds.Top, bounds_topleft.Y);
-                    bounds_bottomright.X = Math.Max(i.Bounds.Right, bounds_bottomright.X);
-                    bounds_bottomright.Y = Math.Max(i.Bounds.Bottom, bounds_bottomright.Y);
+                    bounds_topleft.X = Math.Min(screen.Bounds.Left, bounds_topleft.X);
+                    bounds_topleft.Y = Math.Min(screen.Bounds.Top, bounds_topleft.Y);
+                    bounds_bottomright.X = Math.Max(screen.Bounds.Right, bounds_bottomright.X);
+                    bounds_bottomright.Y = Math.Max(screen.Bounds.Bottom, bounds_bottomright.Y);
 
                     // Then make a list of monitor positions
-                    if (i.Primary == true)
+                    if (screen.Primary == true)
                     {
                         // The primary monitor is always at index 0; the others follow in
                         // Screen.AllScreens order.
-                        monitorList.Insert(0, i.Bounds);
+                        monitorList.Insert(0, screen.Bounds);
                     }
                     else
                     {
-                        monitorList.Add(i.Bounds);
+                        monitorList.Add(screen.Bounds);
                     }
                 }
             }

@@ -86,10 +86,10 @@ namespace Obrotro.DesktopViewer
         /// Null arguments leave the current image or name unchanged. A new image is taken over and
         /// the old one is disposed.
         /// </summary>
-        internal void UpdateThumbnail (Image b, string s)
+        internal void UpdateThumbnail (Image bitmap, string sessionName)
         {
-            if (b != null) { Bitmap = b; }
-            if (s != null) { SessionName = s; }
+            if (bitmap != null) { Bitmap = bitmap; }
+            if (sessionName != null) { SessionName = sessionName; }
         }
 
         #endregion

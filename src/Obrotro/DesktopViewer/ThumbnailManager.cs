@@ -31,31 +31,31 @@ namespace Obrotro.DesktopViewer
 
         private void ThumbnailHasChanged (Object sender, ThumbnailEventArgs eventArgs)
         {
-            ThumbnailData p = null;
+            ThumbnailData changedData = null;
             lock (arrayLock)
             {
-                foreach (ThumbnailData pp in sessions)
+                foreach (ThumbnailData data in sessions)
                 {
                     // Entries are matched by session window reference. If no entry matches, the
                     // change is ignored.
-                    if (eventArgs.Data.SessionWindow == pp.SessionWindow)
+                    if (eventArgs.Data.SessionWindow == data.SessionWindow)
                     {
-                        p = pp;
+                        changedData = data;
                         break;
                     }
                 }
             }
 
-            if (p != null)
+            if (changedData != null)
             {
                 // Update the thumbnail list
-                p.UpdateThumbnail (eventArgs.Data.Bitmap, eventArgs.Data.SessionName);
+                changedData.UpdateThumbnail (eventArgs.Data.Bitmap, eventArgs.Data.SessionName);
 
                 // Send the changes
-                ThumbnailEventArgs eve = new ThumbnailEventArgs (p);
+                ThumbnailEventArgs args = new ThumbnailEventArgs (changedData);
                 // Raised outside the lock, so a handler can call back into the manager without
                 // waiting on itself.
-                OnThumbnailUpdateAvailable (eve);
+                OnThumbnailUpdateAvailable (args);
             }
         }
 
@@ -76,8 +76,8 @@ namespace Obrotro.DesktopViewer
             }
 
             // Send the changes
-            ThumbnailEventArgs eve = new ThumbnailEventArgs (ThumbnailState.Add, sessionWindow);
-            OnThumbnailUpdateAvailable (eve);
+            ThumbnailEventArgs args = new ThumbnailEventArgs (ThumbnailState.Add, sessionWindow);
+            OnThumbnailUpdateAvailable (args);
         }
 
         public void Remove (MainWindow sessionWindow)
@@ -99,8 +99,8 @@ namespace Obrotro.DesktopViewer
                         p.Dispose ();
 
                         // Send the changes
-                        ThumbnailEventArgs eve = new ThumbnailEventArgs (ThumbnailState.Remove, sessionWindow);
-                        OnThumbnailUpdateAvailable (eve);
+                        ThumbnailEventArgs args = new ThumbnailEventArgs (ThumbnailState.Remove, sessionWindow);
+                        OnThumbnailUpdateAvailable (args);
                         return;
                     }
                 }
