@@ -39,10 +39,7 @@ namespace Obrotro.DesktopViewer.PrefUI
         {
             using var trace = TraceModule<MyTraceModuleInstaller>.TraceEntryExit();
 
-            // Copying the delegate first means a handler removed on another thread between the
-            // null check and the call cannot cause a null dereference.
-            var handler = SettingsChanged;
-            handler?.Invoke(this, e);
+            SettingsChanged?.Invoke(this, e);
         }
 
         /// <summary>
